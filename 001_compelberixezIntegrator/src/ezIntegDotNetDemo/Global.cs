@@ -1,0 +1,7 @@
+namespace ezIntegDotNetDemo
+{
+    public class Global
+    {
+        public static bool m_UseSSL;
+    }
+}

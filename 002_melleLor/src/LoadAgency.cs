@@ -1,0 +1,57 @@
+using log4net;
+using System;
+using System.Linq;
+
+namespace melleLor
+{
+    class LoadAgency
+    {
+        /// <summary>
+        /// Load Agency determines what type of card was loaded, either 0,1, or 2.
+        /// </summary>
+        /// <returns> 0, 1, or 2</returns>
+        public int loadAgencyObject(IPivCard pivCard, int FascnAgencyData, ref string eMessage, ref string eMessageType)
+        {
+            try
+            {
+                if (pivCard.ChuidFascn != null)
+                {
+                    PIVObject PIVTemp = new PIVObject();
+                    if (PIVTemp.corpCardFull(pivCard.ChuidFascn))
+                    {
+                        FascnAgencyData = 2;
+                        eMessage = "EZPIV346: This FASCN has 14 bcd - 9's: Agency/System/Credential codes. ";
+                        eMessageType = "info";
+                        Console.WriteLine("This FASCN has 14 bcd - 9's: Agency/System/Credential codes. ");
+                    }
+                    else
+                    {
+                        if (PIVTemp.corpCardPart(pivCard.ChuidFascn))
+                        {
+                            FascnAgencyData = 1;
+                            eMessage = "EZPIV347: This FASCN has 4 bcd - 9's: Agency code . ";
+                            eMessageType = "info";
+                            Console.WriteLine("This has 4 bcd - 9's: Agency code. ");
+
+                        }
+                        else
+                        {
+                            FascnAgencyData = 0;
+                            eMessage = "EZPIV348: This FASCN is from a non-corp card. ";
+                            eMessageType = "info";
+                            Console.WriteLine("This FASCN is from a non-corp card.");
+                        }
+                    }
+                }
+                else
+                    throw new PIVException("EZPIV234: Error in loadAgencyObject method. ChuidFascn is null. ");
+                return FascnAgencyData;
+            }
+            catch (System.Exception eye)
+            {
+                throw new PIVException("EZPIV235: Error in loadAgencyObject method. Exception: " + eye.Message + eye);
+               
+            }
+        }
+    }
+}
