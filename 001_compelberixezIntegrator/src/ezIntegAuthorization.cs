@@ -338,6 +338,13 @@ namespace com.pelberix.ezIntegrator
 
     
     /// <summary>
+    /// Marks the classes that use the constants in ezIntegAuthorizationConsts_Fields.
+    /// </summary>
+    public interface ezIntegAuthorizationConsts
+    {
+    }
+
+    /// <summary>
     /// Access intent characters and length limits enforced by the validate methods.
     /// </summary>
     public struct ezIntegAuthorizationConsts_Fields
