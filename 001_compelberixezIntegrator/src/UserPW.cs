@@ -151,6 +151,16 @@ namespace com.pelberix.ezIntegrator
 			validatePassword(str, required, EZINTEG_PASSPHRASE_LENGTH);
 		}
 		
+		/// <summary> Internal validation method: a value longer than EZINTEG_PASSWORD_LENGTH is
+		/// a pass phrase </summary>
+		protected internal virtual void  validatePasswordOrPhrase(System.String str, bool required)
+		{
+			if (str != null && str.Length > EZINTEG_PASSWORD_LENGTH)
+				validatePassphrase(str, required);
+			else
+				validatePassword(str, required);
+		}
+		
 		/// <summary> Internal validation method </summary>
 		/// <param name="secure">
 		/// </param>
