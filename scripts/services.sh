@@ -18,18 +18,34 @@ wait_port() {
 
 start() {
     bash stubs/setup.sh
+    # pcscd with vsmartcard's vpcd driver gives two virtual readers; the virtual PIV card sits
+    # in the first.
+    if ! pgrep -x pcscd >/dev/null; then
+        pcscd --foreground > $run/pcscd.log 2>&1 &
+        echo $! > $run/pcscd.pid
+    fi
+    mono stubs/vcard/bin/Debug/net48/vcard.exe $run > $run/vcard.log 2>&1 &
+    echo $! > $run/vcard.pid
     # The host stand-in starts from a fresh copy of its data each time.
     cp stubs/host/hostdata.txt $run/hostdata.txt
     rm -f $run/hostdata.smf
     mono stubs/host/bin/Debug/net48/ezHost.exe $run/hostdata.txt "$HOST_PORT" "$HOST_TLS_PORT" $run/host.pfx ezhost > $run/host.log 2>&1 &
     echo $! > $run/host.pid
     wait_port "$HOST_PORT"
+    for _ in $(seq 1 100); do
+        opensc-tool -r 0 --atr >/dev/null 2>&1 && return 0
+        sleep 0.1
+    done
+    echo "the virtual card did not reach vpcd" >&2
+    return 1
 }
 
 stop() {
     for pidfile in $run/*.pid; do
         [ -f "$pidfile" ] || continue
-        kill "$(cat "$pidfile")" 2>/dev/null || true
+        pid=$(cat "$pidfile")
+        kill "$pid" 2>/dev/null || true
+        for _ in $(seq 1 50); do kill -0 "$pid" 2>/dev/null || break; sleep 0.1; done
         rm -f "$pidfile"
     done
 }

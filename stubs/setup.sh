@@ -1,7 +1,9 @@
 #!/usr/bin/env bash
 # Makes the stand-ins' test data in stubs/run with openssl; none of it is kept in the repository,
 # and what is near its expiry is made again:
-# - the host stand-in's TLS certificate (CN=MyServer, the server name the library checks by default).
+# - the host stand-in's TLS certificate (CN=MyServer, the server name the library checks by default);
+# - a test CA and the virtual PIV card's data: an RSA-2048 key, its PIV Authentication
+#   certificate from that CA, a FASC-N, a GUID and a PIN (card.txt).
 set -euo pipefail
 cd "$(dirname "$0")"
 mkdir -p run
@@ -10,4 +12,32 @@ fresh() { [ -f "$1" ] && openssl x509 -in "$1" -noout -checkend 86400 >/dev/null
 if ! fresh run/host.crt || [ ! -f run/host.pfx ]; then
     openssl req -x509 -newkey rsa:2048 -nodes -keyout run/host.key -out run/host.crt -days 30 -subj /CN=MyServer 2>/dev/null
     openssl pkcs12 -export -legacy -in run/host.crt -inkey run/host.key -out run/host.pfx -passout pass:ezhost
+fi
+
+# A federal PKI policy (PIV Authentication), so the card classes as a PIV card.
+policy=2.16.840.1.101.3.2.1.3.13
+if ! fresh run/card.crt || ! fresh run/ca.crt; then
+    openssl req -x509 -newkey rsa:2048 -nodes -keyout run/ca.key -out run/ca.crt -days 30 \
+        -subj "/O=Security Test/CN=Security Test CA" \
+        -addext "basicConstraints=critical,CA:TRUE" -addext "keyUsage=critical,keyCertSign,cRLSign" \
+        -addext "subjectKeyIdentifier=hash" -addext "certificatePolicies=$policy" 2>/dev/null
+    openssl genrsa -out run/card.key 2048 2>/dev/null
+    openssl req -new -key run/card.key -subj "/O=Security Test/CN=PIV Test User" -out run/card.csr
+    cat > run/card.ext <<EXT
+basicConstraints=CA:FALSE
+keyUsage=critical,digitalSignature
+subjectKeyIdentifier=hash
+authorityKeyIdentifier=keyid
+certificatePolicies=$policy
+authorityInfoAccess=caIssuers;URI:http://127.0.0.1:5580/ca.crt,OCSP;URI:http://127.0.0.1:5581
+EXT
+    openssl x509 -req -in run/card.csr -CA run/ca.crt -CAkey run/ca.key -CAcreateserial -days 30 \
+        -extfile run/card.ext -out run/card.crt 2>/dev/null
+    openssl x509 -in run/card.crt -outform der -out run/card.der
+    {
+        echo "FASCN $(openssl rand -hex 25 | tr a-f A-F)"
+        echo "GUID $(openssl rand -hex 16 | tr a-f A-F)"
+        echo "EXPIRY $(date -d '+30 days' +%Y%m%d)"
+        echo "PIN 123456"
+    } > run/card.txt
 fi

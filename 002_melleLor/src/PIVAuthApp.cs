@@ -11,7 +11,7 @@ using PCSC.Exceptions;
 using PCSC.Monitoring;
 using PCSC.Utils;
 using PCSC.Iso7816;
-using ezIntegDotNet;
+using ezIntegDotNetDemo;
 
 namespace melleLor
 {

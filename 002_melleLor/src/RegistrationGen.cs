@@ -1,7 +1,6 @@
-using ezPIVAssemblyP2;
 using System;
 using System.ComponentModel;
-using ezMessageBox = piv.ezMessageBox; //EZPIV-587
+using ezMessageBox = melleLor.ezMessageBox; //EZPIV-587
 
 namespace melleLor
 {
