@@ -739,12 +739,12 @@ namespace melleLor
                 {
                     if (policyValue == 2)
                     {
-                        pivCard.UserCardType = (int)PivCard.PivCardTypes.PIV;
+                        pivCard.UserCardType = (int)CardType.PIVCard;
                         logger.Info("EZPIV215: Card type is PIV.");
                     }
                     else if (policyValue == 1)
                     {
-                        pivCard.UserCardType = (int)PivCard.PivCardTypes.PIVI;
+                        pivCard.UserCardType = (int)CardType.PIVICard;
                         logger.Info("EZPIV216: Card type is PIVI.");
                     }
                     else
@@ -757,12 +757,12 @@ namespace melleLor
                 {
                     if (policyValue == 1)
                     {
-                        pivCard.UserCardType = (int)PivCard.PivCardTypes.PIVI;
+                        pivCard.UserCardType = (int)CardType.PIVICard;
                         logger.Info("EZPIV216: Card type is PIVI.");
                     }
                     else // set to PIVC by default
                     {
-                       pivCard.UserCardType = (int)PivCard.PivCardTypes.PIVC;
+                       pivCard.UserCardType = (int)CardType.PIVCCard;
                         logger.Info("EZPIV217: Card type is PIVC.");
                     }
                 }
