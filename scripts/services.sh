@@ -32,6 +32,16 @@ start() {
     mono stubs/host/bin/Debug/net48/ezHost.exe $run/hostdata.txt "$HOST_PORT" "$HOST_TLS_PORT" $run/host.pfx ezhost > $run/host.log 2>&1 &
     echo $! > $run/host.pid
     wait_port "$HOST_PORT"
+    # The time servers: chrony on 127.0.0.1:123.
+    { cat stubs/chrony.conf; echo "pidfile $PWD/$run/chronyd.pidfile"; } > $run/chrony.conf
+    chronyd -x -d -f $run/chrony.conf > $run/chrony.log 2>&1 &
+    echo $! > $run/chrony.pid
+    # The card certificate's issuer: its certificate and its OCSP responder over HTTP, at the
+    # URLs the card certificate names; Mono trusts it for this user so that chains build.
+    busybox httpd -f -p 127.0.0.1:5580 -h $run/www &
+    echo $! > $run/httpd.pid
+    certmgr -add -c Trust $run/ca.crt > /dev/null
+    wait_port 5580
     for _ in $(seq 1 100); do
         opensc-tool -r 0 --atr >/dev/null 2>&1 && return 0
         sleep 0.1

@@ -7,4 +7,5 @@ export MONO_IOMAP=all
 dotnet build Security.slnx
 trap 'bash scripts/services.sh stop' EXIT
 bash scripts/services.sh start
-xvfb-run -a dotnet test Security.slnx --no-build
+# The tests run the card program's tools (openssl.exe, pkcs15-tool.exe ...) from its folder.
+PATH="$PWD/stubs/shims:$PATH" xvfb-run -a dotnet test Security.slnx --no-build

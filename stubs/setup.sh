@@ -3,7 +3,10 @@
 # and what is near its expiry is made again:
 # - the host stand-in's TLS certificate (CN=MyServer, the server name the library checks by default);
 # - a test CA and the virtual PIV card's data: an RSA-2048 key, its PIV Authentication
-#   certificate from that CA, a FASC-N, a GUID and a PIN (card.txt).
+#   certificate from that CA, a FASC-N, a GUID and a PIN (card.txt);
+# - what the CA's stand-in services serve: its certificate (www/ca.p7c, as issuers publish it)
+#   and its OCSP responder (www/cgi-bin/ocsp, answering from index.txt).
+# Each test CA gets its own name, so a program that keeps an earlier one apart finds the new one.
 set -euo pipefail
 cd "$(dirname "$0")"
 mkdir -p run
@@ -18,7 +21,7 @@ fi
 policy=2.16.840.1.101.3.2.1.3.13
 if ! fresh run/card.crt || ! fresh run/ca.crt; then
     openssl req -x509 -newkey rsa:2048 -nodes -keyout run/ca.key -out run/ca.crt -days 30 \
-        -subj "/O=Security Test/CN=Security Test CA" \
+        -subj "/O=Security Test/CN=Security Test CA $(date +%Y%m%d%H%M%S)" \
         -addext "basicConstraints=critical,CA:TRUE" -addext "keyUsage=critical,keyCertSign,cRLSign" \
         -addext "subjectKeyIdentifier=hash" -addext "certificatePolicies=$policy" 2>/dev/null
     openssl genrsa -out run/card.key 2048 2>/dev/null
@@ -29,7 +32,7 @@ keyUsage=critical,digitalSignature
 subjectKeyIdentifier=hash
 authorityKeyIdentifier=keyid
 certificatePolicies=$policy
-authorityInfoAccess=caIssuers;URI:http://127.0.0.1:5580/ca.crt,OCSP;URI:http://127.0.0.1:5581
+authorityInfoAccess=caIssuers;URI:http://127.0.0.1:5580/ca.p7c,OCSP;URI:http://127.0.0.1:5580/cgi-bin/ocsp
 EXT
     openssl x509 -req -in run/card.csr -CA run/ca.crt -CAkey run/ca.key -CAcreateserial -days 30 \
         -extfile run/card.ext -out run/card.crt 2>/dev/null
@@ -40,4 +43,11 @@ EXT
         echo "EXPIRY $(date -d '+30 days' +%Y%m%d)"
         echo "PIN 123456"
     } > run/card.txt
+    mkdir -p run/www/cgi-bin
+    cp ocsp.cgi run/www/cgi-bin/ocsp
+    openssl crl2pkcs7 -nocrl -certfile run/ca.crt -outform DER -out run/www/ca.p7c
+    printf 'V\t%s\t\t%s\tunknown\t%s\n' \
+        "$(date -u -d "$(openssl x509 -in run/card.crt -noout -enddate | cut -d= -f2)" +%y%m%d%H%M%SZ)" \
+        "$(openssl x509 -in run/card.crt -noout -serial | cut -d= -f2)" \
+        "$(openssl x509 -in run/card.crt -noout -subject -nameopt compat | sed 's/^subject=//')" > run/index.txt
 fi

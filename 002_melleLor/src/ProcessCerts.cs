@@ -257,7 +257,7 @@ namespace melleLor
                 if (!pivCard.IsVirtualCard && File.Exists(issuerCertPEMFile))
                 {
                     X509Certificate cert123 = new X509Certificate();
-                    cert123.Import(issuerCertPEMFile);
+                    cert123 = new X509Certificate(issuerCertPEMFile);
                     X509Certificate2 x509cert2123 = new X509Certificate2(cert123);
 
                     if (!setCardType(pivCard, x509cert2123))
@@ -629,7 +629,7 @@ namespace melleLor
             {
                 logger.Info("EZPIV165: Validating certificate chain.");
                 message = "EZPIV165: Validating certificate chain.";
-                cert.Import(certFile);
+                cert = new X509Certificate(certFile);
                 X509Certificate2 x509cert2 = new X509Certificate2(cert);
                 if (EnhancedTraceOn) logger.Info("EZPIV En0002: About to build x509 chain for " + x509cert2.IssuerName.Name);
                 X509Chain ch = new X509Chain();
