@@ -51,12 +51,22 @@ start() {
 }
 
 stop() {
+    pids=""
     for pidfile in $run/*.pid; do
         [ -f "$pidfile" ] || continue
-        pid=$(cat "$pidfile")
-        kill "$pid" 2>/dev/null || true
-        for _ in $(seq 1 50); do kill -0 "$pid" 2>/dev/null || break; sleep 0.1; done
+        pids="$pids $(cat "$pidfile")"
         rm -f "$pidfile"
+    done
+    [ -n "$pids" ] || return 0
+    kill $pids 2>/dev/null || true
+    # Wait until they have ended (a zombie waits for its parent, which is this script's caller).
+    for _ in $(seq 1 50); do
+        alive=""
+        for pid in $pids; do
+            grep -qs '^State:[[:space:]]*[^Z]' /proc/"$pid"/status && alive=1
+        done
+        [ -z "$alive" ] && return 0
+        sleep 0.1
     done
 }
 

@@ -1,7 +1,14 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using log4net;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.OpenSsl;
+using Org.BouncyCastle.Security;
 using melleLor;
 using PCSC;
 using PCSC.Iso7816;
@@ -30,6 +37,35 @@ namespace Security.Tests
                 UserCardType = 3,
                 ECCSet = eccType
             };
+        }
+
+        /// <summary>The Config.xml the program reads, in this user's folder.</summary>
+        public static string ConfigFile
+        {
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "ezPIVCard", "Config.xml"); }
+        }
+
+        /// <summary>Starts from the Config.xml the start command gives a first run.</summary>
+        public static void UseFirstRunConfig()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(ConfigFile));
+            File.Copy(Path.Combine(Host.RunDir, "..", "..", "002_melleLor", "Config.xml"), ConfigFile, true);
+        }
+
+        /// <summary>
+        /// The SHA-256 of the signature the card's key makes of its certificate's Subject Key
+        /// Identifier (the text, SHA-1, PKCS#1), worked out here from stubs/setup.sh's key.
+        /// </summary>
+        public static byte[] ExpectedHashedSignature()
+        {
+            X509Certificate2 cert = new X509Certificate2(Path.Combine(Host.RunDir, "card.der"));
+            string skid = ((X509SubjectKeyIdentifierExtension)cert.Extensions["2.5.29.14"]).SubjectKeyIdentifier;
+            object key = new PemReader(File.OpenText(Path.Combine(Host.RunDir, "card.key"))).ReadObject();
+            ISigner signer = SignerUtilities.GetSigner("SHA1withRSA");
+            signer.Init(true, key is AsymmetricCipherKeyPair ? ((AsymmetricCipherKeyPair)key).Private : (ICipherParameters)key);
+            byte[] text = Encoding.UTF8.GetBytes(skid);
+            signer.BlockUpdate(text, 0, text.Length);
+            using (SHA256 sha = SHA256.Create()) return sha.ComputeHash(signer.GenerateSignature());
         }
 
         /// <summary>What stubs/setup.sh wrote into card.txt.</summary>

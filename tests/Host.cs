@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Reflection;
 using com.pelberix.ezIntegrator;
 
 namespace Security.Tests
@@ -14,6 +16,14 @@ namespace Security.Tests
         {
             ezBase.RetryDelay = 20;
             ezBase.MaxRetries = 250;
+            // The card program finds its tools at BaseDirectory + name: an application's base ends
+            // with a separator, the test runner's here does not.
+            AppDomain domain = AppDomain.CurrentDomain;
+            if (!domain.BaseDirectory.EndsWith("/"))
+            {
+                AppDomainSetup setup = (AppDomainSetup)typeof(AppDomain).GetProperty("SetupInformationNoCopy", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(domain);
+                setup.ApplicationBase = domain.BaseDirectory + "/";
+            }
         }
 
         public static void Init() { }

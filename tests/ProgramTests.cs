@@ -1,0 +1,218 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml;
+using com.pelberix.ezIntegrator;
+using melleLor;
+using Xunit;
+
+namespace Security.Tests
+{
+    /// <summary>The card program's jobs, against the virtual card and the stand-ins.</summary>
+    [Collection("card")]
+    public class ProgramTests
+    {
+        public ProgramTests()
+        {
+            Host.Init();
+            Ui.Run(() => { });
+        }
+
+        /// <summary>Runs the job on a background worker, as the program's forms do.</summary>
+        static int RunWorker(Action<BackgroundWorker> job)
+        {
+            int reports = 0;
+            BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true };
+            ManualResetEvent done = new ManualResetEvent(false);
+            worker.DoWork += (s, e) => job(worker);
+            worker.ProgressChanged += (s, e) => Interlocked.Increment(ref reports);
+            worker.RunWorkerCompleted += (s, e) => done.Set();
+            worker.RunWorkerAsync();
+            Assert.True(done.WaitOne(TimeSpan.FromMinutes(1)));
+            return reports;
+        }
+
+        static TokenGeneration Token(string pin, out int reports)
+        {
+            TokenGeneration token = null;
+            reports = RunWorker(worker =>
+            {
+                token = new TokenGeneration(worker, "GUID") { logger = Card.Logger, pinTextBoxText = pin, sReaderText = Card.Reader, readerNumber = 0 };
+                token.GenerateToken(Card.Open());
+            });
+            return token;
+        }
+
+        static SelfRegistrationGen SelfRegister(string user, string password)
+        {
+            SelfRegistrationGen registration = null;
+            RunWorker(worker =>
+            {
+                registration = new SelfRegistrationGen(worker, "GUID", false)
+                {
+                    logger = Card.Logger, idTextBoxText = user, userPassTextBoxText = password, pinTextBoxText = Card.Pin,
+                    hostTextBoxText = Host.Name, portTextBoxText = Host.Port.ToString(), _readerName = Card.Reader, readerNumber = 0
+                };
+                registration.GenerateRegistration(Card.Open());
+            });
+            return registration;
+        }
+
+        static string StoredSignatureListing(string user, string password)
+        {
+            ezIntegAdministration admin = new ezIntegAdministration();
+            admin.sendRequest(Host.Name, Host.Port, user, password, "lu " + user + " noracf csdata");
+            return admin.getReturnData();
+        }
+
+        [Fact]
+        public void MainWindowFindsTheCardAndRefusesAnEmptyPin()
+        {
+            Ui.Run(() =>
+            {
+                PIVAuthApp app = new PIVAuthApp(Card.Open(), "GUID");
+                app.Show();
+                Button token = Ui.Field<Button>(app, "tokenButton");
+                Ui.Pump(() => token.Enabled);
+                Assert.True(token.Enabled);
+                Assert.Equal(Card.Reader, Ui.Field<ComboBox>(app, "comboReaders").Text);
+
+                token.PerformClick();
+                Assert.Equal("EZPIV104: PIN is empty.", Ui.Field<ToolStripStatusLabel>(app, "toolStripStatusLabel1").Text);
+                app.Close();
+            });
+        }
+
+        [Fact]
+        public void ConfigurationSavesWhatTheProgramReads()
+        {
+            Card.UseFirstRunConfig();
+            XmlDocument doc = new XmlDocument();
+            doc.Load(Card.ConfigFile);
+            doc.DocumentElement.AppendChild(doc.CreateElement("RacfHostEntry")).InnerText = "kept";
+            doc.Save(Card.ConfigFile);
+
+            Ui.Run(() =>
+            {
+                Configuration config = new Configuration();
+                config.Show();
+                TextBox[] servers = Ui.Field<TextBox[]>(config, "serverBoxes");
+                Assert.Equal("127.0.0.1", servers[0].Text);
+                servers[1].Text = "localhost";
+                Ui.Field<ComboBox>(config, "eccTypeBox").SelectedItem = "FP";
+                ((Button)config.AcceptButton).PerformClick();
+                Assert.Equal(DialogResult.OK, config.DialogResult);
+                config.Close();
+            });
+
+            TokenGeneration token = new TokenGeneration(new BackgroundWorker { WorkerReportsProgress = true }, "GUID") { logger = Card.Logger };
+            object[] args = { new List<string>() };
+            Assert.True((bool)typeof(TokenGeneration).GetMethod("GetTimeServersFromConfig", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(token, args));
+            Assert.Equal(new[] { "127.0.0.1", "localhost" }, (List<string>)args[0]);
+            doc.Load(Card.ConfigFile);
+            Assert.Equal("FP", doc.SelectSingleNode("/Configuration/UserValues/ECCType").InnerText);
+            Assert.Equal("kept", doc.SelectSingleNode("/Configuration/RacfHostEntry").InnerText);
+            Card.UseFirstRunConfig();
+        }
+
+        [Fact]
+        public void PivPassComesFromTheCardsSignatureAndTheServersTime()
+        {
+            Card.UseFirstRunConfig();
+            int reports;
+            TokenGeneration refused = Token("999999", out reports);
+            Assert.Equal("", refused.pivTicket);
+            Assert.Contains("Invalid PIN", refused.msgboxMessage);
+
+            ulong slot;
+            TokenGeneration first, second;
+            do
+            {
+                slot = CryptoFuns.GetTimeRounded(0);
+                first = Token(Card.Pin, out reports);
+                second = Token(Card.Pin, out reports);
+            } while (slot != CryptoFuns.GetTimeRounded(0));
+
+            Assert.Matches("^[0-9A-F]{8}$", first.pivTicket);
+            Assert.Equal(first.pivTicket, second.pivTicket);
+            Assert.True(reports > 0);
+
+            // The pass: AES of "2222222222222222" under the key made from the hashed signature and
+            // the rounded time, folded to 4 bytes.
+            byte[] key = CryptoFuns.GenerateAESKey(slot, Card.ExpectedHashedSignature());
+            byte[] block = CryptoFuns.AesEncrypt(System.Text.Encoding.ASCII.GetBytes("2222222222222222"), key, new byte[16], System.Security.Cryptography.CipherMode.ECB);
+            byte[] pass = new byte[4];
+            for (int i = 0; i < 4; i++) pass[i] = (byte)(block[i] ^ block[i + 8] ^ block[i + 4] ^ block[i + 12]);
+            Assert.Equal(BitConverter.ToString(pass).Replace("-", ""), first.pivTicket);
+        }
+
+        [Fact]
+        public void RegisterCardShowsTheHashedSignature()
+        {
+            RegistrationGen registration = null;
+            RunWorker(worker =>
+            {
+                registration = new RegistrationGen(worker, "GUID", false) { logger = Card.Logger, pinTextBoxText = Card.Pin, ReaderName = Card.Reader, readerNumber = 0 };
+                registration.GenerateRegistration(Card.Open());
+            });
+            Assert.True(registration.sigTextBoxText != "", registration.msgboxMessage);
+            Assert.Equal(BitConverter.ToString(Card.ExpectedHashedSignature()).Replace("-", ""), registration.sigTextBoxText);
+        }
+
+        [Fact]
+        public void SelfRegistrationStoresTheSignatureOnTheHost()
+        {
+            Assert.DoesNotContain("PIVCARD", StoredSignatureListing("PIVUSER", "PIVPASS1"));
+            SelfRegistrationGen registration = SelfRegister("PIVUSER", "PIVPASS1");
+            string expected = BitConverter.ToString(Card.ExpectedHashedSignature()).Replace("-", "");
+            Assert.Equal(expected, registration.sigTextBoxText);
+            Assert.StartsWith("EZPIV162", registration.msgboxMessage);
+            Assert.Contains("PIVCARD= " + expected, StoredSignatureListing("PIVUSER", "PIVPASS1"));
+        }
+
+        [Fact]
+        public void ExpiredPasswordIsChangedAndRegistrationGoesOn()
+        {
+            Assert.True(SelfRegister("LATEUSER", "OLDPASS3").passwordExpired);
+
+            Ui.Run(() =>
+            {
+                ChangePw change = new ChangePw(Host.Name, Host.Port, "LATEUSER", "OLDPASS3", "EZPIV174: Password expired");
+                change.Show();
+                Ui.Field<TextBox>(change, "txtNewPw").Text = "NEWPASS3";
+                Ui.Field<TextBox>(change, "txtConfirmPw").Text = "NEWPASS3";
+                Ui.Field<Button>(change, "btnOk").PerformClick();
+                Assert.True(change.ChangeSuccess);
+                Assert.Equal("NEWPASS3", change.NewPass);
+                change.Close();
+            });
+
+            SelfRegistrationGen registration = SelfRegister("LATEUSER", "NEWPASS3");
+            Assert.False(registration.passwordExpired);
+            Assert.Contains("PIVCARD= " + registration.sigTextBoxText, StoredSignatureListing("LATEUSER", "NEWPASS3"));
+        }
+
+        [Fact]
+        public void SelfRegistrationPingsTheHost()
+        {
+            SelfRegistrationGen registration = null;
+            RunWorker(worker =>
+            {
+                registration = new SelfRegistrationGen(worker, "GUID", false) { logger = Card.Logger, hostTextBoxText = Host.Name, portTextBoxText = Host.Port.ToString(), verify = true };
+                registration.GenerateRegistration(Card.Open());
+            });
+            Assert.StartsWith("EZPIV168: Ping was successful", registration.msgboxMessage);
+        }
+
+        [Fact]
+        public void ResetSmartcardListsTheCardsCertificate()
+        {
+            string error = "";
+            string listing = ResetSmartcard.GetPKcs15Data(0, ref error);
+            Assert.Contains("Certificate for PIV Authentication", listing);
+        }
+    }
+}
