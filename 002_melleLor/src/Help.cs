@@ -46,6 +46,7 @@ namespace melleLor
             Controls.Add(helpText);
             Controls.Add(closeButton);
             CancelButton = closeButton;
+            ActiveControl = closeButton;
         }
     }
 }

@@ -44,7 +44,8 @@ namespace PCSC.Monitoring
                 bool first = true;
                 while (true)
                 {
-                    IntPtr rc = SCardNative.SCardGetStatusChange(context.Handle, new IntPtr(first ? 0 : SCardNative.Infinite), states, (IntPtr)1);
+                    // A wait of a second at a time lets the process end while it watches.
+                    IntPtr rc = SCardNative.SCardGetStatusChange(context.Handle, (IntPtr)(first ? 0 : 1000), states, (IntPtr)1);
                     if ((rc.ToInt64() & 0xFFFFFFFFL) == SCardNative.Timeout) continue;
                     SCardNative.Check(rc);
                     int before = states[0].CurrentState.ToInt32(), now = states[0].EventState.ToInt32();

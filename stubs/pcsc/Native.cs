@@ -12,7 +12,6 @@ namespace PCSC.Utils
 
         public const int MaxAtrSize = 33;
         public const long Timeout = 0x8010000A;
-        public const long Infinite = 0xFFFFFFFF;
         public const int StateUnaware = 0x0000;
         public const int StateChanged = 0x0002;
         public const int StateEmpty = 0x0010;
