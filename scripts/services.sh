@@ -16,6 +16,13 @@ wait_port() {
     return 1
 }
 
+# True when something answers an SNTP request on 127.0.0.1:123.
+ntp_answers() {
+    (exec 3<>/dev/udp/127.0.0.1/123
+     printf "\\033$(printf '\\0%.0s' $(seq 1 47))" >&3
+     [ "$(timeout 1 head -c 48 <&3 2>/dev/null | wc -c)" = 48 ])
+}
+
 start() {
     bash stubs/setup.sh
     # pcscd with vsmartcard's vpcd driver gives two virtual readers; the virtual PIV card sits
@@ -42,6 +49,7 @@ start() {
     echo $! > $run/httpd.pid
     certmgr -add -c Trust $run/ca.crt > /dev/null
     wait_port 5580
+    for _ in $(seq 1 20); do ntp_answers && break; sleep 0.2; done
     for _ in $(seq 1 100); do
         opensc-tool -r 0 --atr >/dev/null 2>&1 && return 0
         sleep 0.1
