@@ -100,7 +100,6 @@ namespace PCSC.Iso7816
         readonly bool releaseContextOnDispose;
         IntPtr card = IntPtr.Zero;
 
-        public string ReaderName { get; private set; }
         public SCardProtocol ActiveProtocol { get; private set; }
 
         public IsoReader(ISCardContext context, bool releaseContextOnDispose = false)
@@ -121,7 +120,6 @@ namespace PCSC.Iso7816
             IntPtr handle, active;
             SCardNative.Check(SCardNative.SCardConnect(context.Handle, readerName, (IntPtr)(int)mode, (IntPtr)(int)protocol, out handle, out active));
             card = handle;
-            ReaderName = readerName;
             ActiveProtocol = (SCardProtocol)active.ToInt32();
         }
 

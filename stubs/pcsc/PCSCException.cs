@@ -5,11 +5,8 @@ namespace PCSC.Exceptions
 {
     public class PCSCException : Exception
     {
-        public long ErrorCode { get; private set; }
-
         public PCSCException(long errorCode) : base(Describe(errorCode))
         {
-            ErrorCode = errorCode;
         }
 
         static string Describe(long code)

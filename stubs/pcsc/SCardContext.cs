@@ -7,14 +7,14 @@ using PCSC.Utils;
 
 namespace PCSC
 {
-    public enum SCardScope { User = 0, Terminal = 1, System = 2 }
+    public enum SCardScope { System = 2 }
 
-    public enum SCardShareMode { Exclusive = 1, Shared = 2, Direct = 3 }
+    public enum SCardShareMode { Shared = 2 }
 
     [Flags]
-    public enum SCardProtocol { Unset = 0, T0 = 1, T1 = 2, Any = T0 | T1 }
+    public enum SCardProtocol { T0 = 1, T1 = 2, Any = T0 | T1 }
 
-    public enum SCardReaderDisposition { Leave = 0, Reset = 1, Unpower = 2, Eject = 3 }
+    public enum SCardReaderDisposition { Leave = 0, Reset = 1 }
 
     public interface IContextFactory
     {
@@ -30,7 +30,6 @@ namespace PCSC
 
     public class ReaderStatus
     {
-        public string ReaderName { get; internal set; }
         public byte[] Atr { get; internal set; }
     }
 
@@ -75,7 +74,7 @@ namespace PCSC
             SCardNative.Check(SCardNative.SCardGetStatusChange(Handle, IntPtr.Zero, states, (IntPtr)1));
             byte[] atr = new byte[states[0].AtrLength.ToInt64()];
             Array.Copy(states[0].Atr, atr, atr.Length);
-            return new ReaderStatus { ReaderName = readerName, Atr = atr };
+            return new ReaderStatus { Atr = atr };
         }
 
         public void Dispose()
