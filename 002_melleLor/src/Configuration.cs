@@ -42,7 +42,7 @@ namespace melleLor
             Button okButton = new Button();
             okButton.Text = "OK";
             okButton.SetBounds(192, 190, 75, 26);
-            okButton.Click += (sender, e) => { Save(); DialogResult = DialogResult.OK; };
+            okButton.Click += (sender, e) => { SaveConfig(); DialogResult = DialogResult.OK; };
             Button cancelButton = new Button();
             cancelButton.Text = "Cancel";
             cancelButton.DialogResult = DialogResult.Cancel;
@@ -52,7 +52,7 @@ namespace melleLor
             AcceptButton = okButton;
             CancelButton = cancelButton;
 
-            Load();
+            LoadConfig();
         }
 
         private void AddRow(string caption, Control box, int top)
@@ -65,7 +65,7 @@ namespace melleLor
             Controls.Add(box);
         }
 
-        private new void Load()
+        private void LoadConfig()
         {
             if (!File.Exists(Program.xmlFile1)) return;
             XmlDocument doc = new XmlDocument();
@@ -83,7 +83,7 @@ namespace melleLor
                 timeoutBox.Value = minutes;
         }
 
-        private void Save()
+        private void SaveConfig()
         {
             XmlDocument doc = new XmlDocument();
             if (File.Exists(Program.xmlFile1))

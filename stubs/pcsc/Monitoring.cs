@@ -46,7 +46,7 @@ namespace PCSC.Monitoring
                 {
                     // A wait of a second at a time lets the process end while it watches.
                     IntPtr rc = SCardNative.SCardGetStatusChange(context.Handle, (IntPtr)(first ? 0 : 1000), states, (IntPtr)1);
-                    if ((rc.ToInt64() & 0xFFFFFFFFL) == SCardNative.Timeout) continue;
+                    if (SCardNative.Code(rc) == SCardNative.Timeout) continue;
                     SCardNative.Check(rc);
                     int before = states[0].CurrentState.ToInt32(), now = states[0].EventState.ToInt32();
                     if (!first && (now & SCardNative.StatePresent) != 0 && (before & SCardNative.StatePresent) == 0 && CardInserted != null)

@@ -12,7 +12,7 @@ namespace PCSC.Utils
 
         public const int MaxAtrSize = 33;
         public const long Timeout = 0x8010000A;
-        public const int StateUnaware = 0x0000;
+        public const long NoReadersAvailable = 0x8010002E;
         public const int StateChanged = 0x0002;
         public const int StateEmpty = 0x0010;
         public const int StatePresent = 0x0020;
@@ -58,10 +58,16 @@ namespace PCSC.Utils
         [DllImport(Lib)]
         public static extern IntPtr SCardGetStatusChange(IntPtr context, IntPtr timeout, [In, Out] ReaderState[] states, IntPtr count);
 
+        /// <summary>The 32-bit result code a call returned in its LONG.</summary>
+        public static long Code(IntPtr result)
+        {
+            return result.ToInt64() & 0xFFFFFFFFL;
+        }
+
         /// <summary>Throws a PCSCException unless the call succeeded.</summary>
         public static void Check(IntPtr result)
         {
-            long code = result.ToInt64() & 0xFFFFFFFFL;
+            long code = Code(result);
             if (code != 0) throw new Exceptions.PCSCException(code);
         }
     }

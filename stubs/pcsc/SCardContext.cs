@@ -61,7 +61,7 @@ namespace PCSC
         {
             IntPtr length = IntPtr.Zero;
             IntPtr rc = SCardNative.SCardListReaders(Handle, null, null, ref length);
-            if ((rc.ToInt64() & 0xFFFFFFFFL) == 0x8010002E) return new string[0];
+            if (SCardNative.Code(rc) == SCardNative.NoReadersAvailable) return new string[0];
             SCardNative.Check(rc);
             byte[] names = new byte[length.ToInt64()];
             SCardNative.Check(SCardNative.SCardListReaders(Handle, null, names, ref length));
