@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 using com.pelberix.ezIntegrator;
 using Xunit;
 
@@ -25,6 +26,10 @@ namespace Security.Tests
             Assert.Equal(0, tlsPing.getReturnCode());
             Assert.StartsWith("000000", tlsPing.getMessage());
             tlsPing.closeSSL(ssl);
+
+            // The host closes a connection that sends no request: the test exchange ends too.
+            SSLWrap probe = new SSLWrap { ServerHostName = Host.Name, ServerPort = Host.TlsPort, AcceptSelfSigned = true };
+            Assert.True(Task.Run(() => probe.Test()).Wait(TimeSpan.FromSeconds(20)));
         }
 
         [Fact]
@@ -49,6 +54,9 @@ namespace Security.Tests
             Assert.Equal(0, record.getReturnCode());
             string line = File.ReadAllLines(Path.Combine(Host.RunDir, "hostdata.smf")).Single(l => l.Contains(label));
             Assert.Contains("PELBERIX EZPIV " + label + "=card registered", line);
+
+            Exception ex = Assert.ThrowsAny<Exception>(() => record.writeRecord(Host.Name, Host.Port, DateTime.Now, DateTime.Now, "PELBERIX", "EZPIV", "BIG", new string('X', ezIntegSMFRecord.SMF_MAX_RECORD_LENGTH)));
+            Assert.StartsWith("Record section too large", ex.Message);
         }
 
         [Fact]

@@ -221,7 +221,7 @@ namespace com.pelberix.ezIntegrator
 				Write( messsage );
 				byte[] buffer = new byte[4096];
 				int bytes = 0;
-				while (bytes == 0) {
+				if (bytes == 0) {
 					bytes = Read (ref buffer);
 				}
 				Encoding.UTF8.GetString( buffer, 0, bytes );

@@ -211,7 +211,7 @@ namespace com.pelberix.ezIntegrator
 			// Converts to a plain string so the string-based rules apply.
 			string pwd = ezString.UnSecure(secure);
 			validatePassword(pwd, required, length);
-			pwd.Remove(pwd.Length - 1);
+			pwd = null;
 		}
 		
 		/// <summary> Internal validation method </summary>

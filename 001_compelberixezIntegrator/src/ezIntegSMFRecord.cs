@@ -926,9 +926,11 @@ namespace com.pelberix.ezIntegrator
 			
 			// Replaces any sections held before, so only the one given section is sent.
 			m_dataSection = new System.Collections.ArrayList();
-			// The add's result is not checked; if the section is too large, the list stays empty
-			// and is sent that way.
-			addRecordSection(label, data);
+			// A section too large for the record is refused with an exception.
+			if (!addRecordSection(label, data))
+			{
+				throw new System.Exception("Record section too large.  The record must stay below " + SMF_MAX_RECORD_LENGTH + " bytes.");
+			}
 			
 			
 			try
@@ -1008,7 +1010,10 @@ namespace com.pelberix.ezIntegrator
 			
 			// Replaces any sections held before with just this one.
 			m_dataSection = new System.Collections.ArrayList();
-			addRecordSection(recordSection);
+			if (!addRecordSection(recordSection))
+			{
+				throw new System.Exception("Record section too large.  The record must stay below " + SMF_MAX_RECORD_LENGTH + " bytes.");
+			}
 			
 			try
 			{
@@ -1225,7 +1230,10 @@ namespace com.pelberix.ezIntegrator
 			
 			// Replaces any sections held before with just this one.
 			m_dataSection = new System.Collections.ArrayList();
-			addRecordSection(label, data);
+			if (!addRecordSection(label, data))
+			{
+				throw new System.Exception("Record section too large.  The record must stay below " + SMF_MAX_RECORD_LENGTH + " bytes.");
+			}
 			recordVector = RecordSections;
 			
 			// A null socket is passed, so the base class opens its own connection to hostName and
@@ -1316,7 +1324,10 @@ namespace com.pelberix.ezIntegrator
 			Product = product;
 			
 			m_dataSection = new System.Collections.ArrayList();
-			addRecordSection(recordSection);
+			if (!addRecordSection(recordSection))
+			{
+				throw new System.Exception("Record section too large.  The record must stay below " + SMF_MAX_RECORD_LENGTH + " bytes.");
+			}
 			recordVector = RecordSections;
 			
 			bool returnCode = sendRecordRequest(hostName, hostPort, null, EventDate, EventTime, vendor, product, recordVector);

@@ -79,7 +79,7 @@ namespace com.pelberix.ezIntegrator.VIPMessage
 			m_offset = SMFRecordSize_OFFSET;
 			Add( SMFRecordSize,  	SMFRecordSize_BYTES );
 			m_offset += SMFRecordSize_BYTES;
-			m_offset += EyeCatcher_BYTES;
+			Add( EyeCatcher,  		EyeCatcher_BYTES );
 			Add( EventDate,  		EventDate_BYTES );
 			Add( EventTime,  		EventTime_BYTES );
 			Add( Vendor,    		Vendor_BYTES );

@@ -47,6 +47,7 @@ namespace com.pelberix.ezIntegrator.VIPMessage
                 Array.Resize( ref m_command, m_command.Length + 1 );
             }
             m_command[m_command.Length - 1] = command;
+            needCreate();
         }
         protected void clearCommands() {
             m_command = new string[0];

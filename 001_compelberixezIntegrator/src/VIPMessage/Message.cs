@@ -58,6 +58,7 @@ namespace com.pelberix.ezIntegrator.VIPMessage
         {
             if( m_TotalLength == UNSPECIFIED_LENGTH ) {
                 // user skipped calling SetData...
+                SetLength( Size() );
                 SetData( m_Data );
             }
             return m_TotalLength;

@@ -450,7 +450,7 @@ namespace com.pelberix.ezIntegrator.VIPMessage{
 		 * \brief SetLength.
 		 * @param[in] length The length to make m_Data (resizes as needed).
 		 */
-		public void SetLength(int length)
+		public virtual void SetLength(int length)
 		{
 			m_length = length;
 			// Passing AS_ADDED records the mode but leaves m_Data as it is, because resize ignores
@@ -670,10 +670,10 @@ namespace com.pelberix.ezIntegrator.VIPMessage{
 			byte[] ret=new byte[length]; // length
 			int i=0;
 			//copy
-			if (length < (getDataLength()+start)){
+			if (length < (getDataLength()-start)){
 				i = length;
 			}else{
-				i=getDataLength();
+				i=getDataLength()-start;
 			}
 			if (i>0){
 				Array.Copy(m_Data, start, ret, 0, i);
@@ -938,7 +938,7 @@ namespace com.pelberix.ezIntegrator.VIPMessage{
 		 * \brief SetLength.
 		 * @param[in] length The length to make m_Data (resizes as needed).
 		 */
-		public void SetLength(int length)
+		public override void SetLength(int length)
 		{
 			m_message_length = length;
 			// m_message_length follows the new length, so the length written into the header
@@ -1189,6 +1189,7 @@ namespace com.pelberix.ezIntegrator.VIPMessage{
 				m_command = new string[1];
 			}
 			m_command[0] = command;
+			needCreate();
 		}
 		
 		/// overrides add method to add the command

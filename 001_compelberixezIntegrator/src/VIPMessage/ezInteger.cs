@@ -36,8 +36,8 @@ namespace com.pelberix.ezIntegrator.VIPMessage
     public static byte[] GetBytes( ulong value, int length )
     {
         string number = AsString( value, length );
-        byte[] bytes = new byte[length];
-        for( int i=0; i<length; ++i )
+        byte[] bytes = new byte[number.Length];
+        for( int i=0; i<number.Length; ++i )
         {
             bytes[i] = (byte)number[i];
         }

@@ -31,10 +31,12 @@ namespace com.pelberix.ezIntegrator.ezError
 				// The log file is created on the first error, so a change to ConsoleEnabled or
 				// FileEnabled after that first error has no effect.
 				if (m_file == null){
-					m_file = new ezFile();
-					m_file.ConsoleEnabled = ConsoleEnabled;
-					m_file.FileEnabled = FileEnabled;
-					m_file.FileName = "ezIntegCSAPI.log";
+					// Set up fully before it is shared, so another thread never sees it half made.
+					ezFile file = new ezFile();
+					file.ConsoleEnabled = ConsoleEnabled;
+					file.FileEnabled = FileEnabled;
+					file.FileName = "ezIntegCSAPI.log";
+					m_file = file;
 				}
 				// The mutex keeps each WriteLine call whole, so entries from several threads do
 				// not mix inside the shared log file.
