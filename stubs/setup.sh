@@ -3,7 +3,7 @@
 # and what is near its expiry is made again:
 # - the host stand-in's TLS certificate (CN=MyServer, the server name the library checks by default);
 # - a test CA and the virtual PIV card's data: an RSA-2048 key, its PIV Authentication
-#   certificate from that CA, a FASC-N, a GUID and a PIN (card.txt);
+#   certificate from that CA (its subject only a CN), a FASC-N, a GUID and a PIN (card.txt);
 # - what the CA's stand-in services serve: its certificate (www/ca.p7c, as issuers publish it)
 #   and its OCSP responder (www/cgi-bin/ocsp, answering from index.txt).
 # Each test CA gets its own name, so a program that keeps an earlier one apart finds the new one.
@@ -25,7 +25,7 @@ if ! fresh run/card.crt || ! fresh run/ca.crt; then
         -addext "basicConstraints=critical,CA:TRUE" -addext "keyUsage=critical,keyCertSign,cRLSign" \
         -addext "subjectKeyIdentifier=hash" -addext "certificatePolicies=$policy" 2>/dev/null
     openssl genrsa -out run/card.key 2048 2>/dev/null
-    openssl req -new -key run/card.key -subj "/O=Security Test/CN=PIV Test User" -out run/card.csr
+    openssl req -new -key run/card.key -subj "/CN=PIV Test User" -out run/card.csr
     cat > run/card.ext <<EXT
 basicConstraints=CA:FALSE
 keyUsage=critical,digitalSignature

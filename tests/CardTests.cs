@@ -31,6 +31,16 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void TlvParsingTakesMultiByteTags()
+        {
+            // A discovery object's PIN usage policy has the two-byte tag 5F2F.
+            var list = BerTlv.parseTlv(new byte[] { 0x5F, 0x2F, 0x02, 0x40, 0x10, 0x70, 0x01, 0xAA });
+            Assert.Equal(new[] { 0x5F2F, 0x70 }, list.ConvertAll(t => t.Tag));
+            Assert.Equal(new byte[] { 0x40, 0x10 }, list[0].Value);
+            Assert.Equal(new byte[] { 0xAA }, list[1].Value);
+        }
+
+        [Fact]
         public void WrongPinIsRefused()
         {
             PIVOperationsPCSC card = Card.Open();

@@ -82,8 +82,14 @@ namespace Security.Tests
 
                 token.PerformClick();
                 Assert.Equal("EZPIV104: PIN is empty.", Ui.Field<ToolStripStatusLabel>(app, "toolStripStatusLabel1").Text);
+
+                // With no Config.xml, "Last Generated PIV Pass" stays for the default 20 minutes.
+                System.IO.File.Delete(Card.ConfigFile);
+                typeof(PIVAuthApp).GetMethod("SetTimer", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(app, null);
+                Assert.Equal(1200000, Ui.Field<System.Windows.Forms.Timer>(app, "timer").Interval);
                 app.Close();
             });
+            Card.UseFirstRunConfig();
         }
 
         [Fact]
@@ -147,6 +153,11 @@ namespace Security.Tests
             byte[] pass = new byte[4];
             for (int i = 0; i < 4; i++) pass[i] = (byte)(block[i] ^ block[i + 8] ^ block[i + 4] ^ block[i + 12]);
             Assert.Equal(BitConverter.ToString(pass).Replace("-", ""), first.pivTicket);
+
+            // Without an IV, CBC takes it from the key, so what is encrypted decrypts again.
+            byte[] text = System.Text.Encoding.ASCII.GetBytes("PIV PASS PAYLOAD");
+            byte[] sealedText = CryptoFuns.AesEncrypt(text, key, null, System.Security.Cryptography.CipherMode.CBC);
+            Assert.Equal(text, CryptoFuns.AesDecrypt(sealedText, key, null, System.Security.Cryptography.CipherMode.CBC));
         }
 
         [Fact]
@@ -180,6 +191,15 @@ namespace Security.Tests
 
             Ui.Run(() =>
             {
+                ChangePw refused = new ChangePw(Host.Name, Host.Port, "LATEUSER", "WRONGPW", "EZPIV174: Password expired");
+                refused.Show();
+                Ui.Field<TextBox>(refused, "txtNewPw").Text = "NEWPASS3";
+                Ui.Field<TextBox>(refused, "txtConfirmPw").Text = "NEWPASS3";
+                Ui.Field<Button>(refused, "btnOk").PerformClick();
+                Assert.False(refused.ChangeSuccess);
+                Assert.Equal("", refused.NewPass);
+                refused.Close();
+
                 ChangePw change = new ChangePw(Host.Name, Host.Port, "LATEUSER", "OLDPASS3", "EZPIV174: Password expired");
                 change.Show();
                 Ui.Field<TextBox>(change, "txtNewPw").Text = "NEWPASS3";
@@ -213,6 +233,16 @@ namespace Security.Tests
             string error = "";
             string listing = ResetSmartcard.GetPKcs15Data(0, ref error);
             Assert.Contains("Certificate for PIV Authentication", listing);
+
+            // The tool fails for a reader that does not exist: the reset says so.
+            Ui.Run(() =>
+            {
+                ResetSmartcard reset = new ResetSmartcard(5);
+                reset.Show();
+                Ui.Field<Button>(reset, "btnReset").PerformClick();
+                Assert.StartsWith("EZPIV301", Ui.Field<Label>(reset, "msg_label").Text);
+                reset.Close();
+            });
         }
     }
 }

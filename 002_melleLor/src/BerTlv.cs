@@ -73,6 +73,10 @@ namespace melleLor
                 bool findSubTag = (rawTlv[next] & 0x20) != 0;
                 bool multiTagBytes = (rawTlv[next] & 0x1F) == 0x1F;
                 next++;
+                // Later tag bytes follow while each has its top bit set.
+                while (multiTagBytes && next < rawTlv.Length && (rawTlv[next++] & 0x80) != 0)
+                {
+                }
 
                 if (next < rawTlv.Length)
                 {
@@ -130,7 +134,7 @@ namespace melleLor
                 byte[] bytes = new byte[]{0xFF, 0xFF};
                 if (odd(NumberChars))
                 {
-                    if (NumberChars > 2)
+                    if (NumberChars > 0)
                     {
                         NumberChars--;
                     }

@@ -101,9 +101,9 @@ namespace melleLor
 
             
             
-            // A zero or negative return code falls through to the success path, and so does a
-            // positive code whose message lacks the 081000 text; only that one message keeps the
-            // dialog open for another try.
+            // A zero or negative return code falls through to the success path. A positive code
+            // shows the host's message and keeps the dialog open; the 081000 text also clears the
+            // new password for another try.
             if (newUser.getReturnCode() > 0)
             {
                 ezMsg = newUser.getMessage();
@@ -118,6 +118,9 @@ namespace melleLor
                     ShowMeTheMessage(pwMessage);
                     return false;
                 }
+                pwMessage = ezMsg;
+                ShowMeTheMessage(pwMessage);
+                return false;
             }
             pwMessage = "EZPIV186: Password change successful.";
             ShowMeTheMessage(pwMessage);

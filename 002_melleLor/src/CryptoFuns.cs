@@ -91,7 +91,7 @@ namespace melleLor
             {
                 aesEncryption.Key = key;
                 if (IV == null)
-                    Array.Copy(key, 0, aesEncryption.IV, 0, aesEncryption.IV.Length);
+                    aesEncryption.IV = key.Take(aesEncryption.IV.Length).ToArray();
                 else
                     aesEncryption.IV = IV;
                 aesEncryption.Mode = mode;
@@ -114,7 +114,7 @@ namespace melleLor
             {
                 aesEncryption.Key = key;
                 if (IV == null)
-                    Array.Copy(key, 0, aesEncryption.IV, 0, aesEncryption.IV.Length);
+                    aesEncryption.IV = key.Take(aesEncryption.IV.Length).ToArray();
                 else
                     aesEncryption.IV = IV;
 
@@ -595,8 +595,9 @@ namespace melleLor
 
 
                     Socket s = new Socket(System.Net.Sockets.AddressFamily.InterNetworkV6, System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp);
-                    if (addressType == "IPV4" || addressType == "DNS")
+                    if (addressType == "IPV4" || (addressType == "DNS" && ipEndPoint.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork))
                     {
+                        s.Close();
                         s = new Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp);
                     }
                     s.Connect(ipEndPoint);
@@ -630,6 +631,7 @@ namespace melleLor
                 catch (Exception ex)
                 {
                     string sderror = ex.Message;
+                    error = sderror;
 
                 }
             }
@@ -710,7 +712,8 @@ namespace melleLor
                         else
                         {
                             // Timed out.
-
+                            if (!process.HasExited) process.Kill();
+                            process.WaitForExit();
                             return "Fingerprint retrieval timed out: ";
                         }
                     }
@@ -729,28 +732,32 @@ namespace melleLor
         {
             try
             {
-                Process process = new Process();
-                process.StartInfo.UseShellExecute = false;
+                using (Process process = new Process())
+                {
+                    process.StartInfo.UseShellExecute = false;
 
-                process.StartInfo.RedirectStandardOutput = true;
-                process.StartInfo.RedirectStandardError = true;
-                process.StartInfo.CreateNoWindow = true;
-                process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                    process.StartInfo.RedirectStandardOutput = true;
+                    process.StartInfo.RedirectStandardError = true;
+                    process.StartInfo.CreateNoWindow = true;
+                    process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
 
-                process.StartInfo.FileName = "pkcs15-tool.exe";
-                process.StartInfo.Arguments = "-R " + QuoteArgument(fpOid) + "  --pin " + QuoteArgument(password) + " -vvv ";
+                    process.StartInfo.FileName = "pkcs15-tool.exe";
+                    process.StartInfo.Arguments = "-R " + QuoteArgument(fpOid) + "  --pin " + QuoteArgument(password) + " -vvv ";
 
-                StringBuilder output = new StringBuilder();
-                StringBuilder err = new StringBuilder();
-
-
-                process.Start();
-                string error1 = process.StandardError.ReadToEnd();
+                    StringBuilder output = new StringBuilder();
+                    StringBuilder err = new StringBuilder();
 
 
-                process.WaitForExit();
-                String output2 = process.StandardOutput.ReadToEnd();
-                return "Fingerprint data follows2: " + output2.ToString();
+                    process.Start();
+                    // Standard output is read alongside, so neither pipe can fill and stop the tool.
+                    System.Threading.Tasks.Task<string> outputRead = process.StandardOutput.ReadToEndAsync();
+                    string error1 = process.StandardError.ReadToEnd();
+
+
+                    process.WaitForExit();
+                    String output2 = outputRead.Result;
+                    return "Fingerprint data follows2: " + output2.ToString();
+                }
             }
             catch (Exception ex)
             {
@@ -824,6 +831,8 @@ namespace melleLor
                             }
                             else
                             {
+                                if (!process.HasExited) process.Kill();
+                                process.WaitForExit();
                                 return "Fingerprint debug timeout: " + output.ToString() + err.ToString();
                             }
 

@@ -69,7 +69,7 @@ namespace melleLor
             {
                 aesProvider.Key = key;
                 if (IV == null)
-                    Array.Copy(key, 0, aesProvider.IV, 0, aesProvider.IV.Length);
+                    aesProvider.IV = key.Take(aesProvider.IV.Length).ToArray();
                 else
                     aesProvider.IV = IV;
                 aesProvider.Mode = mode;
@@ -94,7 +94,7 @@ namespace melleLor
             {
                 aesProvider.Key = key;
                 if (IV == null)
-                    Array.Copy(key, 0, aesProvider.IV, 0, aesProvider.IV.Length);
+                    aesProvider.IV = key.Take(aesProvider.IV.Length).ToArray();
                 else
                     aesProvider.IV = IV;
                 aesProvider.Mode = mode;
@@ -450,8 +450,9 @@ namespace melleLor
                         ipType = "DNS";
                     }
                     var socket = new Socket(AddressFamily.InterNetworkV6, SocketType.Dgram, ProtocolType.Udp);
-                    if (ipType == "IPV4" || ipType == "DNS")
+                    if (ipType == "IPV4" || (ipType == "DNS" && ipEndPoint.AddressFamily == AddressFamily.InterNetwork))
                     {
+                        socket.Close();
                         socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                     }
 
@@ -483,7 +484,7 @@ namespace melleLor
                         break;
                 }
                 catch (Exception e)
-                { string ss = e.Message; }
+                { string ss = e.Message; error = ss; }
             }
 
             //iii comes with either 3 or lower, 3 being bad request
@@ -564,6 +565,8 @@ namespace melleLor
                         }
                         else
                         {
+                            if (!proc.HasExited) proc.Kill();
+                            proc.WaitForExit();
                             return "Fingerprint retrieval timed out: ";
                         }
                     }
@@ -578,29 +581,33 @@ namespace melleLor
         {
             try
             {
-                Process proc = new Process();
-                proc.StartInfo.UseShellExecute = false;
+                using (Process proc = new Process())
+                {
+                    proc.StartInfo.UseShellExecute = false;
 
-                // set up output redirection
-                proc.StartInfo.RedirectStandardOutput = true;
-                proc.StartInfo.RedirectStandardError = true;
-                proc.StartInfo.CreateNoWindow = true;
-                proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                    // set up output redirection
+                    proc.StartInfo.RedirectStandardOutput = true;
+                    proc.StartInfo.RedirectStandardError = true;
+                    proc.StartInfo.CreateNoWindow = true;
+                    proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
 
-                proc.StartInfo.FileName = "pkcs15-tool.exe";
+                    proc.StartInfo.FileName = "pkcs15-tool.exe";
 
-                proc.StartInfo.Arguments = "-R " + QuoteArgument(fpOid) + "  --pin " + QuoteArgument(password) + " -vvv ";
+                    proc.StartInfo.Arguments = "-R " + QuoteArgument(fpOid) + "  --pin " + QuoteArgument(password) + " -vvv ";
 
-                StringBuilder output = new StringBuilder();
-                StringBuilder err = new StringBuilder();
+                    StringBuilder output = new StringBuilder();
+                    StringBuilder err = new StringBuilder();
 
-                proc.Start();
+                    proc.Start();
 
-                string exeError = proc.StandardError.ReadToEnd();
-                proc.WaitForExit();
-                string exeOutput = proc.StandardOutput.ReadToEnd();
+                    // Standard output is read alongside, so neither pipe can fill and stop the tool.
+                    System.Threading.Tasks.Task<string> outputRead = proc.StandardOutput.ReadToEndAsync();
+                    string exeError = proc.StandardError.ReadToEnd();
+                    proc.WaitForExit();
+                    string exeOutput = outputRead.Result;
 
-                return "Fingerprint data follows2: " + exeOutput.ToString();
+                    return "Fingerprint data follows2: " + exeOutput.ToString();
+                }
 
             }
             catch (Exception e1)
@@ -676,6 +683,8 @@ namespace melleLor
                         }
                         else
                         {
+                            if (!proc.HasExited) proc.Kill();
+                            proc.WaitForExit();
                             return "Fingerprint debug timeout: " + output.ToString() + err.ToString();
                         }
                     }

@@ -179,29 +179,17 @@ namespace melleLor
                 // Make sure there's at least one CDP
                 if (ext == null || ext.RawData == null || ext.RawData.Length < 11)
                     return false;
-                //Enumerate the CRL Distribution Point
-                int i = -2;
+                //Enumerate the URIs of the CRL Distribution Points
                 List<string> strList = new List<string>();
-                while (i != -1 && ext.RawData.Length > i + 1)
+                foreach (DistributionPoint dp in CrlDistPoint.GetInstance(Asn1Object.FromByteArray(ext.RawData)).GetDistributionPoints())
                 {
-                    var startIndex = i == -2 ? 8 : i + 1;
-                    int next = IndexOf(ext.RawData, 0x86, startIndex);
-                    // last CDP? At the end
-                    if (next == -1)
+                    if (dp.DistributionPointName == null || dp.DistributionPointName.PointType != DistributionPointName.FullName)
+                        continue;
+                    foreach (GeneralName gn in GeneralNames.GetInstance(dp.DistributionPointName.Name).GetNames())
                     {
-                        if (i >= 0)
-                        {
-                            string pt = Encoding.UTF8.GetString(ext.RawData, i + 2, ext.RawData.Length - (i + 2));
-                            strList.Add(pt);
-                        }
-                        break;
+                        if (gn.TagNo == GeneralName.UniformResourceIdentifier)
+                            strList.Add(DerIA5String.GetInstance(gn.Name).GetString());
                     }
-                    if (i >= 0 && next > i)
-                    {
-                        string pt = Encoding.UTF8.GetString(ext.RawData, i + 2, next - (i + 2));
-                        strList.Add(pt);
-                    }
-                    i = next;
                 }
 
                 X509CertificateParser certParser = new X509CertificateParser();
@@ -229,7 +217,8 @@ namespace melleLor
                     if (!getDirectoryEntries(strList[0], crlPath))
                     {
                         Logger.Error("EZPIV349: Remote LDAP Server failure. " + strList[0]);
-                        return false;
+                        // No CRL means the revocation status is unknown, not that the certificate is good.
+                        throw new Exception("EZPIV349: Remote LDAP Server failure. " + strList[0]);
                     }
                     else
                         Logger.Info("EZPIV351: Successful LDAP download of crlfile.crl");
@@ -239,6 +228,11 @@ namespace melleLor
                 byte[] crlFile = System.IO.File.ReadAllBytes(crlPath);
                 X509CrlParser crlparser = new X509CrlParser();
                 X509Crl some_crl = crlparser.ReadCrl(crlFile);
+                // The CRL counts only when its issuer's signature checks out; Verify throws if not.
+                X509Chain issuerChain = new X509Chain();
+                issuerChain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+                issuerChain.Build(qed2);
+                some_crl.Verify(Org.BouncyCastle.Security.DotNetUtilities.FromX509Certificate(issuerChain.ChainElements[1].Certificate).GetPublicKey());
                 Org.BouncyCastle.Utilities.Date.DateTimeObject nxtDt = some_crl.NextUpdate;
                 bool revocationFlag = some_crl.IsRevoked(realcert);
 

@@ -101,8 +101,8 @@ namespace melleLor
                 what = "Attempting to valid the supplied PIN.";
                 if (throwException == 8)
                 {
-                    r = 6;
-                    errorMsg = "PIV_CARD_APPLICATION_NOT_FOUND";
+                    r = 8;
+                    errorMsg = "PIV_AUTHENTICATION_FAILURE";
                 }
                 // Once r is nonzero from step 7, this check throws again, so step 8 only matters
                 // when reached with r still 0.

@@ -132,12 +132,12 @@ namespace melleLor
             // search or a selection succeeds.
             EnableNavigationThatInitializesPivCard(false);
             ReaderThread = new ReaderList(InitializeReaderListBackgroundWorker);
+            toolStripStatusLabel1.Text = "Searching for PIVCard...";
             InitializeReaderListBackgroundWorker.RunWorkerAsync();
         }
 
         private void InitializeReaderListBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            toolStripStatusLabel1.Text = "Searching for PIVCard...";
             ReaderThread.InitializeReaderList(_pivCard, logger);
             // EndOfProcessResult is a string code. "0" means a card was found, "1" means an
             // exception occurred, and RunWorkerCompleted branches on it.
@@ -258,8 +258,8 @@ namespace melleLor
 
         /// <summary>
         /// The handler is async so that card verification runs off the UI thread while the reader
-        /// light blinks. Only PIVException is turned into a message; other exceptions propagate
-        /// from the async void handler.
+        /// light blinks. A failure to verify is turned into a message, so nothing escapes the
+        /// async void handler.
         /// </summary>
         private async void comboReaders_SelectedIndexChangedAsync(object sender, EventArgs e)
         {
@@ -279,7 +279,7 @@ namespace melleLor
                     // "reset" is passed through to the card layer unchanged.
                     success = await Task.Run(() => _pivCard.VerifyCard(_readerName, "reset"));
                 }
-                catch (PIVException x)
+                catch (Exception x)
                 {
                     message = "EZPIV402: Unable to read card in reader named " + _readerName + ": " + x.Message + " ";
                 }
@@ -341,9 +341,8 @@ namespace melleLor
             }
 
             int tempPin;
-            // TryParse accepts an optional sign and surrounding white space, so the length check
-            // below counts those characters too.
-            if (!Int32.TryParse(pinTextBox.Text, out tempPin))
+            // Digits only: no sign and no white space.
+            if (!Int32.TryParse(pinTextBox.Text, System.Globalization.NumberStyles.None, null, out tempPin))
             {
                 string msg = "EZPIV105: Invalid PIN characters. Only numbers allowed.";
                 ShowMeTheMessage(msg);
@@ -410,7 +409,7 @@ namespace melleLor
         {
             //determine how long the pin will remain active
             //set timer value
-            int timerTime = 20;
+            int timerTime = 1200000;
             string timerConfigPath =
             Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\ezPIVCard\" + @"Config.xml";
 
@@ -429,14 +428,14 @@ namespace melleLor
                             // The configured value is in minutes and must be below 90. For
                             // example, 15 becomes 15 × 60 × 1000 = 900000 ms.
                             timerTime = Convert.ToInt32(expMins.InnerText);
-                            if (timerTime < 90)//must be less than 90 minutes
+                            if (timerTime > 0 && timerTime < 90)//must be less than 90 minutes
                             {
                                 timerTime = timerTime * 60 * 1000;//value is in minutes
                             }
                             else
                             {
                                 // The fallback 1200000 ms equals 20 minutes. It is used for values
-                                // of 90 or more, a blank value, or a missing node.
+                                // of 0 or less or 90 or more, a blank value, or a missing node.
                                 timerTime = 1200000;
                             }
                         }
@@ -452,8 +451,8 @@ namespace melleLor
                 }
                 else
                 {
-                    // When Config.xml is missing, timerTime keeps its initial value of 20, which
-                    // is passed to Interval as milliseconds.
+                    // When Config.xml is missing, timerTime keeps its initial value, the same
+                    // 20 minutes as the other fallbacks.
                     logger.Info("EZPIV107: Failed to read xml configuration file: Timer routine.");
                 }
             }
@@ -463,6 +462,7 @@ namespace melleLor
             }
 
             timer.Interval = timerTime;
+            timer.Tick -= disablePreviousPass;
             timer.Tick += disablePreviousPass;
             timer.Start();
             previousButton.Enabled = true;

@@ -354,10 +354,10 @@ namespace melleLor
 
                 if (pivRet == 0)
                 {
-                    string sReadersList = Encoding.ASCII.GetString(received);
+                    string sReadersList = Encoding.ASCII.GetString(received, 0, (int)receivedLen);
 
-                    // Splitting on NUL leaves empty strings from the unused buffer tail and the
-                    // list terminator; the length check below drops them.
+                    // Splitting on NUL leaves empty strings from the list terminator; the length
+                    // check below drops them.
                     string[] readerList = sReadersList.Split('\0');
                     for (int i = 0; i < readerList.Length; i++)
                     {

@@ -197,9 +197,9 @@ namespace melleLor
                                     if (LogObjects)
                                     {
                                         ErrorMessageToDisplay = "EZPIV314: Chuid and FP FASCN match. value: = " + chuidFascnStr;
+                                        Logger.Info(ErrorMessageToDisplay);
+                                        Console.WriteLine(ErrorMessageToDisplay);
                                     }
-                                    Logger.Info(ErrorMessageToDisplay);
-                                    Console.WriteLine(ErrorMessageToDisplay);
                                 }
                                 else
                                 {
@@ -400,8 +400,7 @@ namespace melleLor
                     X509Cert = Tagx509Certificate14;
                     // save it
 
-                    SaveCertAuth(X509Cert);
-                    return true;
+                    return SaveCertAuth(X509Cert);
                 }
 
                 return false;
@@ -452,7 +451,7 @@ namespace melleLor
                     }
                 }
 
-                return false;
+                return chainIsValid;
             }
             catch (Exception ex)
             {
@@ -637,7 +636,7 @@ namespace melleLor
                             GetChuidFascn(chuidres);
                             return true;
                         }
-                        else if (resp[1].HasData)
+                        else if (resp.Count > 1 && resp[1].HasData)
                         {
                             string apduOne = byteArrayToString(chuidres).ToUpper();
                             if (LogObjects)
@@ -825,7 +824,7 @@ namespace melleLor
                         // if FP is missing or truncated, these could be alternatives, but they are not implemented here.
                         // resp[2].HasData) Prop Template
                         // resp[3].HasData) Joint FP Facial img
-                        else if (resp[1].HasData)
+                        else if (resp.Count > 1 && resp[1].HasData)
                         {
 
                             string apduOne = byteArrayToString(fpres).ToUpper();
@@ -1044,7 +1043,7 @@ namespace melleLor
                             X509Cert = x509res;
                             return true;
                         }
-                        else if (resp[1].HasData)
+                        else if (resp.Count > 1 && resp[1].HasData)
                         {
                             string apduOne = byteArrayToString(x509res).ToUpper();
                             if (LogObjects)
@@ -1072,9 +1071,7 @@ namespace melleLor
         /// </summary>
         public void TestCardAuth()
         {
-            Getx509CardAuth(selectedReaderName);
-
-            if (X509Cert != null)
+            if (Getx509CardAuth(selectedReaderName) && X509Cert != null)
             {
                 try
                 {
@@ -1169,7 +1166,7 @@ namespace melleLor
                             X509Cert = x509res;
                             return true;
                         }
-                        else if (resp[1].HasData)
+                        else if (resp.Count > 1 && resp[1].HasData)
                         {
                             string apduOne = byteArrayToString(x509res).ToUpper();
                             if (LogObjects)
@@ -1265,7 +1262,7 @@ namespace melleLor
 
         public override bool VerifyCard(String reader, String disposition)
         {
-            IsoReader locReader = new IsoReader(ctxBase, true);
+            IsoReader locReader = null;
             try
             {
                 locReader = new IsoReader(
@@ -1287,6 +1284,10 @@ namespace melleLor
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                if (locReader != null) locReader.Dispose();
             }
             return true;
         }

@@ -250,6 +250,7 @@ namespace melleLor
             if (!File.Exists(extPath))
             {
                 Logger.Error("EZPIV213: pkcs15-tool.exe is missing!");
+                error = "EZPIV213: pkcs15-tool.exe is missing!";
                 return rv = "";
             }
 
@@ -318,6 +319,8 @@ namespace melleLor
                     else
                     {
                         // Timed out.
+                        if (!p.HasExited) p.Kill();
+                        p.WaitForExit();
                         throw new TimeoutException(string.Format("Error: Request to retrieve Oid = {0} timed out.", PkOid));
                     }
                 }
@@ -891,6 +894,10 @@ namespace melleLor
             if (pkcs15ErrorInfo == oldError)
             {
                 string[] split = retval.Split('<');
+                if (split.Length < 2)
+                {
+                    throw new ApplicationException(string.Format("Error retrieving {0}: {1}", oid, retval));
+                }
                 string bytes = split[1];
                 string[] bytesSplit = bytes.Split(' ');
                 foreach(string thisByte in bytesSplit)
@@ -920,6 +927,7 @@ namespace melleLor
             if (!File.Exists(extPath))
             {
                 Logger.Error("EZPIV213: pkcs15-tool.exe is missing!");
+                error = "EZPIV213: pkcs15-tool.exe is missing!";
                 return rv = "";
             }
 
@@ -1010,6 +1018,8 @@ namespace melleLor
                     else
                     {
                         // Timed out.
+                        if (!p.HasExited) p.Kill();
+                        p.WaitForExit();
                         throw new TimeoutException(string.Format("Error: Request to retrieve Oid = {0} timed out.", PkOid));
 
                     }

@@ -572,7 +572,7 @@ namespace melleLor
                                                         ref outLen);
                 if (rc == 0) //PIV_OK
                 {
-                    data = new byte[outLen + 1];
+                    data = new byte[outLen];
                     Array.Copy(outData, data, outLen);
                     objLabel = pivObject.SzLabel;
                 }

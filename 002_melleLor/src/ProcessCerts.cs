@@ -156,7 +156,7 @@ namespace melleLor
             while (enumerator.MoveNext())
             {
                 X509Extension extension = enumerator.Current;
-                if (extension.Oid.FriendlyName == "Subject Key Identifier")
+                if (extension.Oid.Value == "2.5.29.14") // Subject Key Identifier
                 {
                     X509SubjectKeyIdentifierExtension crlExtensions = (X509SubjectKeyIdentifierExtension) extension;
                     skid = crlExtensions.SubjectKeyIdentifier;
@@ -424,7 +424,8 @@ namespace melleLor
         {
             string tmpStr = caUri;
             string tmpStr1 = tmpStr.Replace("ldap://", "LDAP://");
-            tmpStr1 = tmpStr1.Substring(0, tmpStr1.IndexOf("?"));
+            if (tmpStr1.IndexOf("?") >= 0)
+                tmpStr1 = tmpStr1.Substring(0, tmpStr1.IndexOf("?"));
             caUri = tmpStr1;
             string decodedUrl = System.Web.HttpUtility.UrlDecode(caUri);
             logger.Info("EZPIV340: Decoded Remote Server URL Info: " + decodedUrl);
@@ -682,8 +683,9 @@ namespace melleLor
                     cert = chEl.Certificate;
                     byte[] cd = cert.GetRawCertData();
                     string subj = cert.Subject;
-                    int indexOfComma = subj.IndexOf(',');
                     int indexOfCN = subj.IndexOf("CN=");
+                    // The CN runs to the next comma, or to the end of the subject.
+                    int indexOfComma = (subj + ",").IndexOf(',', indexOfCN + 3);
 
                     string fName = subj.Substring(indexOfCN + 3, indexOfComma - indexOfCN - 3).Replace(' ', '-');
                     string tFileName = path + @"\" + fName;

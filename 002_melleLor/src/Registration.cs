@@ -52,6 +52,7 @@ namespace melleLor
             // The reader scan starts right away in the constructor. Its result arrives in
             // BackgroundWorker1_RunWorkerCompleted, which replaces the placeholder item.
             ReaderThread = new ReaderList(backgroundWorker1);
+            toolStripStatusLabel1.Text = "Searching for PIVCard...";
             backgroundWorker1.RunWorkerAsync();
 
             registerButton.Enabled = false;
@@ -82,9 +83,8 @@ namespace melleLor
 
         private void BackgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
         {
-            // This runs on the worker thread, not the UI thread, so touching the status label here
-            // is a cross-thread access.
-            toolStripStatusLabel1.Text = "Searching for PIVCard...";
+            // This runs on the worker thread, not the UI thread, so the status label is set before
+            // the worker starts.
             ReaderThread.InitializeReaderList(_pivCard, logger);
             e.Result = ReaderThread.EndOfProcessResult;
         }
@@ -214,13 +214,12 @@ namespace melleLor
 
                     try
                     {
-                        // Card verification runs off the UI thread. Only PIVException is turned
-                        // into a message; any other failure propagates to the outer catch or out
-                        // of the async void handler.
+                        // Card verification runs off the UI thread. Any failure is turned into a
+                        // message, so nothing escapes the async void handler.
                         success = await Task.Run(() => _pivCard.VerifyCard(_readerName, "leave"));
                     }
 
-                    catch (PIVException ex)
+                    catch (Exception ex)
                     {
                         message = "EZPIV402: Unable to read card in reader named " + _readerName + ": " + ex.Message + " ";
                     }
@@ -285,7 +284,7 @@ namespace melleLor
             }
             // check to make sure characters are numbers
             int intPin = -1;
-            if (!Int32.TryParse(pinTextBox.Text, out intPin))
+            if (!Int32.TryParse(pinTextBox.Text, System.Globalization.NumberStyles.None, null, out intPin))
             {
                 ShowMeTheMessage("EZPIV105: Invalid PIN characters. Only numbers allowed.");
                 pinTextBox.Text = "";
@@ -338,6 +337,13 @@ namespace melleLor
 
         private void RegistrationBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            // A run that ended in an exception is shown, and Register and Close work again.
+            if (e.Error != null)
+            {
+                registrationThread.msgboxMessage = e.Error.Message;
+                showMessageBox = true;
+                registrationThread.registerButtonEnabled = registrationThread.closeButtonEnabled = true;
+            }
             // showMessageBox is raised by a progress report with percentage 1, so the message is
             // shown only after the run ends, on the UI thread.
             if (showMessageBox)

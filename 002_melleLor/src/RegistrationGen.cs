@@ -90,8 +90,8 @@ namespace melleLor
         } //DisplayAndLogErrorMessage(string msg, Exception ex = null, bool reset = true)
 
         /// <summary>
-        /// Parses hex two characters at a time. An odd length above 2 drops the last character, so
-        /// "ABC" gives { 0xAB }. Length 1 gives an empty array, and a non-hex pair throws
+        /// Parses hex two characters at a time. An odd length drops the last character, so "ABC"
+        /// gives { 0xAB }. Length 1 gives an empty array, and a non-hex pair throws
         /// FormatException.
         /// </summary>
         public static byte[] StringToByteArray(string hex)
@@ -102,7 +102,7 @@ namespace melleLor
                 byte[] tempByte = { 0xFF, 0xFF };
                 if (odd(orgSize))
                 {
-                    if (orgSize > 2)
+                    if (orgSize > 0)
                     {
                         orgSize--;//correct
                     }

@@ -46,12 +46,14 @@ namespace melleLor
                 // blocking call returns.
                 msg_label.Text = "Starting the card reset process.  This may take up to 1 minute...";
                 GetPKcs15Data(_reader, ref error);
+                // What the tool writes to standard error means the reset failed.
+                if (error != "") throw new Exception("pkcs15-tool.exe reported an error.");
                 msg_label.Text = "The smart card reader has been successfully reset";
                 ShowMeTheMessage("The smart card reader has been successfully reset.");
             }
             catch (Exception ex) {
-                // error is filled by GetPKcs15Data's catch, so it is normally non-empty whenever
-                // an exception reaches here.
+                // error is filled by GetPKcs15Data's catch or by the tool's standard error, so it
+                // is normally non-empty whenever an exception reaches here.
                 if (error != "")
                 {
                     msg_label.Text = "EZPIV301: Error resetting the card with pkcs15-tool.exe. ";
@@ -75,8 +77,8 @@ namespace melleLor
 
         /// <summary>
         /// Runs pkcs15-tool synchronously and returns its standard output. Anything the tool writes
-        /// to standard error is appended to error, but it does not throw. The method throws
-        /// TimeoutException if the tool does not finish within 60 seconds.
+        /// to standard error is appended to error, but it does not throw. The method ends the tool
+        /// and throws TimeoutException if it does not finish within 60 seconds.
         /// </summary>
         public static string GetPKcs15Data(int rdr, ref string error)
         {
@@ -159,6 +161,8 @@ namespace melleLor
                         }
                         else
                         {
+                            if (!p.HasExited) p.Kill();
+                            p.WaitForExit();
                             throw new TimeoutException(string.Format(
                                 "Error: Request to retrieve Smart card data = {0} timed out.", error));
                         }

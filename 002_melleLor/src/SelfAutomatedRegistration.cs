@@ -68,6 +68,7 @@ namespace melleLor
             comboReaders.Items.Add("No Reader found");
 
             ReaderThread = new ReaderList(backgroundWorker1);
+            toolStripStatusLabel1.Text = "Searching for PIVCard...";
 
             #region ReaderWorker - this worker searches for Readers connected to PC
 
@@ -133,7 +134,6 @@ namespace melleLor
 
         private void BackgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
         {
-            toolStripStatusLabel1.Text = "Searching for PIVCard...";
             this.ReaderThread.InitializeReaderList(_pivCard, logger);
 
             e.Result = this.ReaderThread.EndOfProcessResult;
@@ -225,7 +225,7 @@ namespace melleLor
                         // await resumes on the UI thread before any control is touched.
                         success = await Task.Run(() => _pivCard.VerifyCard(_readerName, "leave"));
                     }
-                    catch (PIVException pe)
+                    catch (Exception pe)
                     {
                         message = "EZPIV402: Unable to read card in reader named "
                                       + this._readerName + ": "
@@ -1204,9 +1204,11 @@ namespace melleLor
                 // userPassTextBox, and RunThread copies it into a new generator.
                 if (ChangePassword())
                 {
-                    // Automatically run the registration again after the user provides the new password
-
-                    RunThread(false);                  
+                    // Automatically run the registration again after the user provides the new password;
+                    // the controls stay disabled until that run completes.
+                    changeButtonStatus(false);
+                    RunThread(false);
+                    return;
                 }
             }
 
@@ -1444,6 +1446,8 @@ namespace melleLor
                             return;
                         }
 
+                        // Register and the other actions wait until the test completes.
+                        changeButtonStatus(false);
                         RunThread(true);
 
                     }
@@ -1618,8 +1622,8 @@ namespace melleLor
         {
             // Uses the same 10-point Microsoft Sans Serif font as the text boxes, so the measured
             // width matches what the box shows.
-            Font textFont = new Font("Microsoft Sans Serif", 10f, FontStyle.Regular, GraphicsUnit.Point, 0);
-            return TextRenderer.MeasureText(str, textFont).Width;
+            using (Font textFont = new Font("Microsoft Sans Serif", 10f, FontStyle.Regular, GraphicsUnit.Point, 0))
+                return TextRenderer.MeasureText(str, textFont).Width;
         }
 
         private void useRACFPassPhraseChk_CheckedChanged(object sender, EventArgs e)

@@ -120,7 +120,7 @@ namespace melleLor
         }
         
         /// <summary>
-        /// Reads two hex characters per byte. For an odd length above 2, the last character is
+        /// Reads two hex characters per byte. For an odd length, the last character is
         /// dropped, so "abc" yields { 0xAB }. Any non-hex pair makes Convert.ToByte throw, and that
         /// exception is passed up to the caller.
         /// </summary>
@@ -132,7 +132,7 @@ namespace melleLor
                 byte[] bytes = new byte[] { 255, 255 }; ;
                 if (odd(NumberChars) == true) 
                 {
-                    if (NumberChars > 2) 
+                    if (NumberChars > 0) 
                     { 
                         NumberChars = NumberChars - 1; 
                     } 
@@ -300,7 +300,8 @@ namespace melleLor
                     msgboxMessage = "EZPIV160: Registration cancelled.";
                     toolStripStatusLabel1Text = "EZPIV160: Registration cancelled.";
                 }
-                else
+                // EZPIV157 carries the host's own message, which stays.
+                else if (!toolStripStatusLabel1Text.Contains("EZPIV157"))
                 {
                     msgboxMessage = "EZPIV136: Problem with registration: ";
                     toolStripStatusLabel1Text = "EZPIV136: Problem with registration: ";

@@ -180,7 +180,7 @@ namespace melleLor
                 byte[] bytes = new byte[]{0xFF, 0xFF};
                 if (odd(NumberChars))
                 {
-                    if (NumberChars > 2)
+                    if (NumberChars > 0)
                     {
                         NumberChars--;
                     }
