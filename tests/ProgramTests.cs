@@ -225,6 +225,26 @@ namespace Security.Tests
                 registration.GenerateRegistration(Card.Open());
             });
             Assert.StartsWith("EZPIV168: Ping was successful", registration.msgboxMessage);
+
+            // From the form, Register waits while the test runs.
+            Ui.Run(() =>
+            {
+                SelfAutomatedRegistration form = new SelfAutomatedRegistration(Card.Open(), "GUID", false);
+                form.Show();
+                Button register = Ui.Field<Button>(form, "registerButton"), ping = Ui.Field<Button>(form, "btnPing");
+                Ui.Pump(() => Ui.Field<ToolStripStatusLabel>(form, "toolStripStatusLabel1").Text.StartsWith("EZPIV150"));
+                Ui.Field<TextBox>(form, "friendTextBox").Text = "Test host";
+                Ui.Field<TextBox>(form, "hostTextBox").Text = Host.Name;
+                Ui.Field<TextBox>(form, "portTextBox").Text = Host.Port.ToString();
+                Ui.Field<Button>(form, "addButton").PerformClick();
+                Assert.True(register.Enabled && ping.Enabled);
+                ping.PerformClick();
+                Assert.False(register.Enabled);
+                Ui.Pump(() => ping.Enabled);
+                Assert.True(ping.Enabled);
+                form.Close();
+            });
+            Card.UseFirstRunConfig();
         }
 
         [Fact]
