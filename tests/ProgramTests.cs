@@ -191,23 +191,25 @@ namespace Security.Tests
 
             Ui.Run(() =>
             {
-                ChangePw refused = new ChangePw(Host.Name, Host.Port, "LATEUSER", "WRONGPW", "EZPIV174: Password expired");
-                refused.Show();
-                Ui.Field<TextBox>(refused, "txtNewPw").Text = "NEWPASS3";
-                Ui.Field<TextBox>(refused, "txtConfirmPw").Text = "NEWPASS3";
-                Ui.Field<Button>(refused, "btnOk").PerformClick();
+                // Submits NEWPASS3 in the dialog, as the user types it.
+                Func<string, ChangePw> submit = oldPassword =>
+                {
+                    ChangePw dialog = new ChangePw(Host.Name, Host.Port, "LATEUSER", oldPassword, "EZPIV174: Password expired");
+                    dialog.Show();
+                    Ui.Field<TextBox>(dialog, "txtNewPw").Text = "NEWPASS3";
+                    Ui.Field<TextBox>(dialog, "txtConfirmPw").Text = "NEWPASS3";
+                    Ui.Field<Button>(dialog, "btnOk").PerformClick();
+                    dialog.Close();
+                    return dialog;
+                };
+
+                ChangePw refused = submit("WRONGPW");
                 Assert.False(refused.ChangeSuccess);
                 Assert.Equal("", refused.NewPass);
-                refused.Close();
 
-                ChangePw change = new ChangePw(Host.Name, Host.Port, "LATEUSER", "OLDPASS3", "EZPIV174: Password expired");
-                change.Show();
-                Ui.Field<TextBox>(change, "txtNewPw").Text = "NEWPASS3";
-                Ui.Field<TextBox>(change, "txtConfirmPw").Text = "NEWPASS3";
-                Ui.Field<Button>(change, "btnOk").PerformClick();
+                ChangePw change = submit("OLDPASS3");
                 Assert.True(change.ChangeSuccess);
                 Assert.Equal("NEWPASS3", change.NewPass);
-                change.Close();
             });
 
             SelfRegistrationGen registration = SelfRegister("LATEUSER", "NEWPASS3");

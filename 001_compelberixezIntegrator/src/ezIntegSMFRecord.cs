@@ -698,6 +698,16 @@ namespace com.pelberix.ezIntegrator
 			return false;
 		}
 		
+		/// <summary>The writeRecord overloads that take one section refuse one too large for the
+		/// record, instead of sending a record without it.</summary>
+		private void requireRecordSection(bool added)
+		{
+			if (!added)
+			{
+				throw new System.Exception("Record section too large.  The record must stay below " + SMF_MAX_RECORD_LENGTH + " bytes.");
+			}
+		}
+
 		/// <summary>Provides a default Record Generation method used to send an SMF record that includes
 		/// the values set in this record </summary>
 		/// <returns> true or false
@@ -927,10 +937,7 @@ namespace com.pelberix.ezIntegrator
 			// Replaces any sections held before, so only the one given section is sent.
 			m_dataSection = new System.Collections.ArrayList();
 			// A section too large for the record is refused with an exception.
-			if (!addRecordSection(label, data))
-			{
-				throw new System.Exception("Record section too large.  The record must stay below " + SMF_MAX_RECORD_LENGTH + " bytes.");
-			}
+			requireRecordSection(addRecordSection(label, data));
 			
 			
 			try
@@ -1010,10 +1017,7 @@ namespace com.pelberix.ezIntegrator
 			
 			// Replaces any sections held before with just this one.
 			m_dataSection = new System.Collections.ArrayList();
-			if (!addRecordSection(recordSection))
-			{
-				throw new System.Exception("Record section too large.  The record must stay below " + SMF_MAX_RECORD_LENGTH + " bytes.");
-			}
+			requireRecordSection(addRecordSection(recordSection));
 			
 			try
 			{
@@ -1230,10 +1234,7 @@ namespace com.pelberix.ezIntegrator
 			
 			// Replaces any sections held before with just this one.
 			m_dataSection = new System.Collections.ArrayList();
-			if (!addRecordSection(label, data))
-			{
-				throw new System.Exception("Record section too large.  The record must stay below " + SMF_MAX_RECORD_LENGTH + " bytes.");
-			}
+			requireRecordSection(addRecordSection(label, data));
 			recordVector = RecordSections;
 			
 			// A null socket is passed, so the base class opens its own connection to hostName and
@@ -1324,10 +1325,7 @@ namespace com.pelberix.ezIntegrator
 			Product = product;
 			
 			m_dataSection = new System.Collections.ArrayList();
-			if (!addRecordSection(recordSection))
-			{
-				throw new System.Exception("Record section too large.  The record must stay below " + SMF_MAX_RECORD_LENGTH + " bytes.");
-			}
+			requireRecordSection(addRecordSection(recordSection));
 			recordVector = RecordSections;
 			
 			bool returnCode = sendRecordRequest(hostName, hostPort, null, EventDate, EventTime, vendor, product, recordVector);

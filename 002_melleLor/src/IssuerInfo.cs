@@ -158,13 +158,6 @@ namespace melleLor
             Asn1InputStream aIn = new Asn1InputStream(bytes);
             return aIn.ReadObject();
         }
-        // ********** IndexOf ***********
-        private static int IndexOf(byte[] instance, byte item, int start)
-        {
-            for (int i = start, length = instance.Length; i < length; i++) if (instance[i] == item) return i;
-            return -1;
-        }
-
 
         private bool getCRLDist(byte[] certData, ref string CRLsn)
         {

@@ -424,8 +424,9 @@ namespace melleLor
         {
             string tmpStr = caUri;
             string tmpStr1 = tmpStr.Replace("ldap://", "LDAP://");
-            if (tmpStr1.IndexOf("?") >= 0)
-                tmpStr1 = tmpStr1.Substring(0, tmpStr1.IndexOf("?"));
+            int queryStart = tmpStr1.IndexOf("?");
+            if (queryStart >= 0)
+                tmpStr1 = tmpStr1.Substring(0, queryStart);
             caUri = tmpStr1;
             string decodedUrl = System.Web.HttpUtility.UrlDecode(caUri);
             logger.Info("EZPIV340: Decoded Remote Server URL Info: " + decodedUrl);
