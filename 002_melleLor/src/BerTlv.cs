@@ -73,10 +73,9 @@ namespace melleLor
                 bool findSubTag = (rawTlv[next] & 0x20) != 0;
                 bool multiTagBytes = (rawTlv[next] & 0x1F) == 0x1F;
                 next++;
-                // Later tag bytes follow while each has its top bit set.
-                while (multiTagBytes && next < rawTlv.Length && (rawTlv[next++] & 0x80) != 0)
-                {
-                }
+                // Later tag bytes follow while each has its top bit set; the last one has it clear.
+                while (multiTagBytes && next < rawTlv.Length && (rawTlv[next] & 0x80) != 0) next++;
+                if (multiTagBytes) next++;
 
                 if (next < rawTlv.Length)
                 {
