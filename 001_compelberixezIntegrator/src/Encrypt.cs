@@ -16,10 +16,10 @@ namespace com.pelberix.ezIntegrator
             byte[] sourceBytes = source.GetBytes();
             int sourceLength, destLength;
             sourceLength = source.Length;
-            destLength = sourceLength + 8;
-            int modresult = destLength % 8;
+            destLength = sourceLength + ENCRYPT_LENGTH;
+            int modresult = destLength % ENCRYPT_LENGTH;
             if (modresult != 0)
-                destLength = destLength + 8 - modresult;
+                destLength = destLength + ENCRYPT_LENGTH - modresult;
             source.SetLength(destLength);
             byte[] dest = source.GetBytes();
 
@@ -33,12 +33,9 @@ namespace com.pelberix.ezIntegrator
                     sourceBytes[i] = (byte)ezString.PadChar;
             }
 
-            int pos;
-            pos = 0;
-
             // normal encryption of 8 byte blocks
 
-            pos = 2 * ENCRYPT_LENGTH;
+            int pos = 2 * ENCRYPT_LENGTH;
             while (pos < destLength - ENCRYPT_LENGTH)
             {
                 EncryptData(sourceBytes, dest, pos, publicKey);
@@ -75,7 +72,6 @@ namespace com.pelberix.ezIntegrator
             }
             int pos;
             byte[] dest = new byte[input.Length];
-            pos = 0;
 
             //normal decryption of 8 byte blocklets
 
@@ -142,8 +138,8 @@ namespace com.pelberix.ezIntegrator
             // Encrypt the value 
             //
 
-            long sum = 0, n=  64L;
-            for (; n > 0; n--)
+            long sum = 0;
+            for (long n = 64L; n > 0; n--)
             {
                 sum = sum + encryptKey.Delta;
                 y = y + ((((z << 4) & 0xFFFFFFFFL) + K[0])

@@ -59,29 +59,29 @@ namespace com.pelberix.ezIntegrator
         {
 
             string portAsString = Convert.ToString(port);
-            string portAsString4 = "";
+            string padding = "";
             int portLength = portAsString.Length;
             if (portLength == 1)
             {
-                portAsString4 = "000";
+                padding = "000";
             }
             if (portLength == 2)
             {
-                portAsString4 = "00";
+                padding = "00";
             }
             if (portLength == 3)
             {
-                portAsString4 = "0";
+                padding = "0";
             }
-            string portAsString5 = portAsString4 + portAsString;
+            string paddedPort = padding + portAsString;
 
-            string tPortString = portAsString5.Substring(0, 2);
-            string bPortString = portAsString5.Substring(2, 2);
+            string tPortString = paddedPort.Substring(0, 2);
+            string bPortString = paddedPort.Substring(2, 2);
 
             int tPort = int.Parse(tPortString);
             int bPort = int.Parse(bPortString);
-            SupportClass.Tokenizer decomposetUrl = new SupportClass.Tokenizer(host, ".");
-            int numberOfTokens = decomposetUrl.Count;
+            SupportClass.Tokenizer hostTokens = new SupportClass.Tokenizer(host, ".");
+            int numberOfTokens = hostTokens.Count;
 
             int a = -1;
             int b = -1;
@@ -108,7 +108,7 @@ namespace com.pelberix.ezIntegrator
                     c = Int32.Parse(c_String);
                     d = Int32.Parse(d_String);
                 }
-                catch (System.Exception e)
+                catch (System.Exception)
                 {
 
                 }
@@ -158,8 +158,8 @@ namespace com.pelberix.ezIntegrator
             byte addr4 = (byte)d;
 
             byte[] SockAddr = this.SockAddr;
-            SockAddr[0] = (byte)0;
-            SockAddr[1] = (byte)2;
+            SockAddr[0] = 0;
+            SockAddr[1] = 2;
             SockAddr[2] = (byte)tPort;
             SockAddr[3] = (byte)bPort;
             SockAddr[4] = addr1;
@@ -172,13 +172,13 @@ namespace com.pelberix.ezIntegrator
         {
             IPAddress[] localIPs = Dns.GetHostAddresses(Dns.GetHostName());
             string localIP = "192.168.100.101";
-            bool found = true;
-            for (int inx = 0; inx < localIPs.Length && found; inx++)
+            bool searching = true;
+            for (int inx = 0; inx < localIPs.Length && searching; inx++)
             {
                 if (localIPs[inx].AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
                 {
                     localIP = localIPs[inx].ToString();
-                    found = false;
+                    searching = false;
                 }
             }
             BySocket(localIP, port);
@@ -192,8 +192,8 @@ namespace com.pelberix.ezIntegrator
             value[3] = (byte)(saddr[0] ^ saddr[4]);
             value[2] = (byte)(saddr[1] ^ saddr[5]);
 
-            return 0 | (((value[3] << 24) & unchecked((int)0xFF000000))
-                   | ((value[2] << ENCRYPT_KEY_LENGTH) & 0x00FF0000)
+            return (((value[3] << 24) & unchecked((int)0xFF000000))
+                   | ((value[2] << 16) & 0x00FF0000)
                    | ((value[1] << 8) & 0x0000FF00)
                    | (value[0] & 0x000000FF));
 
