@@ -1020,24 +1020,24 @@ namespace com.pelberix.ezIntegrator.VIPMessage{
 		 */
 		protected void addHeading()
 		{
-			Add("C2PFUNC",7);
-			Add(m_socket,1);
+			Add("C2PFUNC",Title_BYTES);
+			Add(m_socket,Socket_BYTES);
 			// The 8-byte length is reserved here as zeros and written over by fillLength once the
 			// body size is known.
-			m_length_start = Add(0,8);  // save for later fill in.
+			m_length_start = Add(0,Length_BYTES);  // save for later fill in.
 			string name="null";
 			if (m_name!=null){
 				name = m_name;
 			}
-			Add(name,4);
+			Add(name,Name_BYTES);
 			AddReturnCode();
-			if (Version.Length>8){
+			if (Version.Length>Version_BYTES){
 				// Version comes from the assembly's product version with a 'V' in front, and the
 				// fixed field takes at most 8 bytes. A longer version stops every message from
 				// being built.
-				throw new IndexOutOfRangeException("Version ( "+Version+") must be no longer than "+8+" bytes in length!");
+				throw new IndexOutOfRangeException("Version ( "+Version+") must be no longer than "+Version_BYTES+" bytes in length!");
 			}
-			Add(Version,8);
+			Add(Version,Version_BYTES);
 			// Skip writes one pad byte. The header up to this point is 7+1+8+4+1+8+1 = 30 bytes,
 			// which equals MIN_BYTES.
 			Skip(1);
@@ -1050,7 +1050,7 @@ namespace com.pelberix.ezIntegrator.VIPMessage{
 		 * Allows subclasses to add a return code unique to the class.
 		 */
 		protected virtual int AddReturnCode(){
-			return Add(' ', 1);
+			return Add(' ', ReturnCode_BYTES);
 		}
 		
 		/** 
@@ -1079,7 +1079,7 @@ namespace com.pelberix.ezIntegrator.VIPMessage{
 				// returns to the end of the body.
 				m_offset = m_length_start;
 				int length = getMessageLength();
-				Add(length, 8);
+				Add(length, Length_BYTES);
 				m_offset = old_offset;
 			}
 		}
@@ -1115,12 +1115,12 @@ namespace com.pelberix.ezIntegrator.VIPMessage{
 			// Reading uses the same layout as addHeading: a 7-byte title, a 1-byte socket, an
 			// 8-byte length, a 4-byte name, a 1-byte return code, an 8-byte version and 1 skipped
 			// byte, 30 bytes in total.
-			offset += 7;
-			m_socket = IntBytes(ref offset, 1);
-			m_message_length = IntBytes(ref offset, 8);
-			m_name = StringBytes(ref offset, 4, true);
-			offset += 1;
-			offset += 8;
+			offset += Title_BYTES;
+			m_socket = IntBytes(ref offset, Socket_BYTES);
+			m_message_length = IntBytes(ref offset, Length_BYTES);
+			m_name = StringBytes(ref offset, Name_BYTES, true);
+			offset += ReturnCode_BYTES;
+			offset += Version_BYTES;
 			offset += 1;
 			return offset;
 		}
@@ -1386,12 +1386,12 @@ namespace com.pelberix.ezIntegrator.VIPMessage{
 		protected int fillBody(int offset)
 		{
 			offset = base.fillBody(offset);
-			int num = IntBytes(ref offset, 3);
+			int num = IntBytes(ref offset, Command_Count_BYTES);
 			// The count and the lengths come from the received bytes without checks; a zero count
 			// gives an empty array.
 			m_command = new string[num];
 			for (int i=0;i<num;i++){
-				int length = IntBytes(ref offset, 3);
+				int length = IntBytes(ref offset, Command_Count_BYTES);
 				m_command[i] = StringBytes(ref offset, length, false);
 			}
 			return offset;
@@ -1496,15 +1496,15 @@ namespace com.pelberix.ezIntegrator.VIPMessage{
 		protected int fillBody(int offset)
 		{
 			offset = base.fillBody(offset);
-			offset += 2; // skip 2 blank
-			ErrorIndex = IntBytes(ref offset,3);
+			offset += SKIP2_BYTES; // skip 2 blank
+			ErrorIndex = IntBytes(ref offset,ErrorIndex_BYTES);
 			// ReturnDataLength counts from before the 3-byte error index, so 3 is taken off to
 			// find where the responses end.
-			int end = offset + ReturnDataLength - 3;
+			int end = offset + ReturnDataLength - ErrorIndex_BYTES;
 			// Each entry is a 3-digit length and then that many bytes. An entry whose length is
 			// zero still moves the offset by 3, so the loop always comes to an end.
 			while (offset < end){
-				int length = IntBytes(ref offset,3);
+				int length = IntBytes(ref offset,ResponseLength_BYTES);
 				string response = StringBytes(ref offset,length, false);
 				AddResponse(response);
 			}
@@ -1586,10 +1586,10 @@ namespace com.pelberix.ezIntegrator.VIPMessage{
 			// The title bytes are stepped over, not written, so they keep whatever the buffer
 			// already held, pad bytes after a resize.
 			m_offset += Title_BYTES;
-			Add(Length, 8);
-			m_offset += 2;
-			Add(Name, 4);
-			m_offset += 1;
+			Add(Length, Length_BYTES);
+			m_offset += SKIP1_BYTES;
+			Add(Name, Name_BYTES);
+			m_offset += Code_BYTES;
 			Add(Message, Message_BYTES);
 		}
 		
@@ -1605,10 +1605,10 @@ namespace com.pelberix.ezIntegrator.VIPMessage{
 		{
 			offset = base.fillBody(offset);
 			offset += Title_BYTES;
-			Length = IntBytes(ref offset, 8);
-			offset += 2;
-			Name = StringBytes(ref offset, 4, false);
-			offset += 1;
+			Length = IntBytes(ref offset, Length_BYTES);
+			offset += SKIP1_BYTES;
+			Name = StringBytes(ref offset, Name_BYTES, false);
+			offset += Code_BYTES;
 			int data_size = Message_BYTES;
 			// The message field is cut to fit a buffer shorter than the full 79 bytes; when
 			// nothing is left, Message keeps its old value.
@@ -1634,12 +1634,12 @@ namespace com.pelberix.ezIntegrator.VIPMessage{
 		protected int getReturnCode()
 		{
 			int code = 0;
-			if ( Message == null || Message.Length < 6){
+			if ( Message == null || Message.Length < MESSAGE_CODE_BYTES){
 				return code;
 			}
 			// The first 6 characters are read as hex. For example "00000C" gives 12. Characters
 			// that are not hex make int.Parse throw.
-			return int.Parse(Message.Substring(0,6), System.Globalization.NumberStyles.HexNumber);
+			return int.Parse(Message.Substring(0,MESSAGE_CODE_BYTES), System.Globalization.NumberStyles.HexNumber);
 		}
 
 	}
