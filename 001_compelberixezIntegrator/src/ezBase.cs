@@ -219,21 +219,21 @@ namespace com.pelberix.ezIntegrator
         protected virtual void ReadStream(NetworkStream stream, bool useSSL, Encrypt encryptMsg, EncryptKey cryptKey)
         {
             byte[] returnString = new byte[0];
-            byte[] head = new byte[16];
+            byte[] head = new byte[ReturnMessage.HEADER_BYTES];
             try
             {
-                head = readNetworkStream(stream, 16);
+                head = readNetworkStream(stream, ReturnMessage.HEADER_BYTES);
             }
             catch (Exception ex)
             {
                 throw new System.Exception("Error reading the message header from the host: ", ex);
             }
-            byte[] lenPart = new byte[8];
+            byte[] lenPart = new byte[ReturnMessage.Length_BYTES];
             int rsize = 0;
             try
             {
-                System.Array.Copy(head, 6, lenPart, 0, 8);
-                rsize = VIPMessage.ezInteger.AsInt(VIPMessage.ezInteger.FromBytes(lenPart)) - 16;
+                System.Array.Copy(head, ReturnMessage.Title_BYTES, lenPart, 0, ReturnMessage.Length_BYTES);
+                rsize = VIPMessage.ezInteger.AsInt(VIPMessage.ezInteger.FromBytes(lenPart)) - ReturnMessage.HEADER_BYTES;
             }
             catch (Exception ex)
             {
@@ -241,15 +241,15 @@ namespace com.pelberix.ezIntegrator
             }
 
             byte[] body = readNetworkStream(stream, rsize);
-            rsize += 16;
+            rsize += ReturnMessage.HEADER_BYTES;
             byte[] msg = new byte[rsize];
-            for (int i = 0; i < 16; i++)
+            for (int i = 0; i < ReturnMessage.HEADER_BYTES; i++)
             {
                 msg[i] = head[i];
             }
-            for (int i = 16; i < rsize; i++)
+            for (int i = ReturnMessage.HEADER_BYTES; i < rsize; i++)
             {
-                msg[i] = body[i - 16];
+                msg[i] = body[i - ReturnMessage.HEADER_BYTES];
             }
             returnString = encryptMsg.SocketDecrypt(cryptKey, msg);
             processRequest(returnString);
@@ -259,21 +259,21 @@ namespace com.pelberix.ezIntegrator
         protected virtual void ReadSslStream(SSLWrap sslWrap, Encrypt encryptMsg, EncryptKey cryptKey)
         {
             byte[] returnString = new byte[0];
-            byte[] head = new byte[16];
+            byte[] head = new byte[ReturnMessage.HEADER_BYTES];
             try
             {
-                head = readSslStream(sslWrap, 16);
+                head = readSslStream(sslWrap, ReturnMessage.HEADER_BYTES);
             }
             catch (Exception ex)
             {
                 throw new System.Exception("Error reading the message HEADER from the host: ", ex);
             }
-            byte[] lenPart = new byte[8];
+            byte[] lenPart = new byte[ReturnMessage.Length_BYTES];
             int rsize = 0;
             try
             {              
-                System.Array.Copy(head, 6, lenPart, 0, 8);
-                rsize = VIPMessage.ezInteger.AsInt(VIPMessage.ezInteger.FromBytes(lenPart)) - 16;
+                System.Array.Copy(head, ReturnMessage.Title_BYTES, lenPart, 0, ReturnMessage.Length_BYTES);
+                rsize = VIPMessage.ezInteger.AsInt(VIPMessage.ezInteger.FromBytes(lenPart)) - ReturnMessage.HEADER_BYTES;
             }
             catch (Exception ex)
             {
@@ -289,15 +289,15 @@ namespace com.pelberix.ezIntegrator
             {
                 throw new System.Exception("Error reading the message body from the host: ", ex);
             }
-            rsize += 16;
+            rsize += ReturnMessage.HEADER_BYTES;
             byte[] msg = new byte[rsize];
-            for (int i = 0; i < 16; i++)
+            for (int i = 0; i < ReturnMessage.HEADER_BYTES; i++)
             {
                 msg[i] = head[i];
             }
-            for (int i = 16; i < rsize; i++)
+            for (int i = ReturnMessage.HEADER_BYTES; i < rsize; i++)
             {
-                msg[i] = body[i - 16];
+                msg[i] = body[i - ReturnMessage.HEADER_BYTES];
             }
             returnString = encryptMsg.SocketDecrypt(cryptKey, msg);
             processRequest(returnString);
@@ -592,7 +592,7 @@ namespace com.pelberix.ezIntegrator
         {
             char c = (char)0x20;
             //We know that 0x20 is a space.
-            if (one >= (byte)c) c = (char)one;
+            if (one >= c) c = (char)one;
             return c;
         }
 
@@ -740,13 +740,13 @@ namespace com.pelberix.ezIntegrator
 
             Console.WriteLine(msgBuff.ToString());
 
-            buffit = ((byte[])msg.Clone()).Length;
+            buffit = msg.Length;
 
             while (buffit > 0)
             {
                 msgBuff.Clear();
                 for (i = 0; i < line.Length; i++)
-                    line[i] = (byte)0;
+                    line[i] = 0;
 
                 if (buffit >= bytesPerLine)
                     k = bytesPerLine;
@@ -775,11 +775,11 @@ namespace com.pelberix.ezIntegrator
                 {
                     if (i < k)
                     {
-                        if ((line[i] < (byte)0x20) | (line[i] > (byte)0x7E))
-                            line[i] = (byte)0x2e;
+                        if ((line[i] < 0x20) | (line[i] > 0x7E))
+                            line[i] = 0x2e;
                     }
                     else
-                        line[i] = (byte)0x20;
+                        line[i] = 0x20;
                 }
 
                 msgBuff.AppendFormat("{0} {1:D4}-{2:D4}", System.Text.Encoding.ASCII.GetString(line), full, full + line.Length - 1);
