@@ -153,9 +153,7 @@ namespace com.pelberix.ezIntegrator
 					// keeps its first 24 characters.
 					if (value.Length > SMF_VENDOR_LENGTH)
 					{
-						string buff = value.Substring(0, (SMF_VENDOR_LENGTH) - (0));
-						
-						m_vendorName = new StringBuilder(buff).ToString();
+						m_vendorName = value.Substring(0, SMF_VENDOR_LENGTH);
 						return ;
 					}
 				}
@@ -215,9 +213,7 @@ namespace com.pelberix.ezIntegrator
 					value = value.Trim();
 					if (value.Length > SMF_PRODUCT_LENGTH)
 					{
-						string buff = value.Substring(0, (SMF_PRODUCT_LENGTH) - (0));
-						
-						m_productName = new StringBuilder(buff).ToString();
+						m_productName = value.Substring(0, SMF_PRODUCT_LENGTH);
 						return ;
 					}
 				}
@@ -616,13 +612,11 @@ namespace com.pelberix.ezIntegrator
 				string dataLab = GetDataLabel(myVec, i);
 				string dataVal = GetData(myVec, i);
 				
-				int len1 = (dataLab).Length;
-				int len2 = (dataVal).Length;
-				int base_Renamed = len1 + len2;
+				int sectionLength = dataLab.Length + dataVal.Length;
 				
 				// Example: a held section with a 4-character label and 100 characters of data adds
 				// 4 + 100 + 8 = 112.
-				totalBytes = totalBytes + base_Renamed + 8;
+				totalBytes = totalBytes + sectionLength + 8;
 			}
 			
 			// Lengths are counted in characters, not encoded bytes.
@@ -679,11 +673,9 @@ namespace com.pelberix.ezIntegrator
 				string dataLab = GetDataLabel(myVec, i);
 				string dataVal = GetData(myVec, i);
 				
-				int len1 = (dataLab).Length;
-				int len2 = (dataVal).Length;
-				int base_Renamed = len1 + len2;
+				int sectionLength = dataLab.Length + dataVal.Length;
 				
-				totalBytes = totalBytes + base_Renamed + 8;
+				totalBytes = totalBytes + sectionLength + 8;
 			}
 			
 			dataLabelLength = label.Length;
@@ -852,10 +844,8 @@ namespace com.pelberix.ezIntegrator
 			System.DateTime date = EventDate;
 			System.DateTime time = EventTime;
 			
-			string hostName = null;
-			hostName = ServerName;
-			int hostPort = 0;
-			hostPort = Port;
+			string hostName = ServerName;
+			int hostPort = Port;
 			
 			bool returnCode = sendRecordRequest(hostName, hostPort, hostSocket, date, time, vendor, product, recordVector);
 			
@@ -951,10 +941,8 @@ namespace com.pelberix.ezIntegrator
 			
 			System.Collections.ArrayList recordVector = RecordSections;
 			
-			string hostName = null;
-			hostName = ServerName;
-			int hostPort = 0;
-			hostPort = Port;
+			string hostName = ServerName;
+			int hostPort = Port;
 			
 			// The raw EventDate and EventTime are passed to the message rather than the combined
 			// value kept by setEventDateTime.
@@ -1030,10 +1018,8 @@ namespace com.pelberix.ezIntegrator
 			
 			System.Collections.ArrayList recordVector = RecordSections;
 			
-			string hostName = null;
-			hostName = ServerName;
-			int hostPort = 0;
-			hostPort = Port;
+			string hostName = ServerName;
+			int hostPort = Port;
 			
 			bool returnCode = sendRecordRequest(hostName, hostPort, hostSocket, EventDate, EventTime, vendor, product, recordVector);
 			
@@ -1125,10 +1111,8 @@ namespace com.pelberix.ezIntegrator
 				throw new System.Exception("Invalid socket.  Call openConnection and try again: " + ex.Message);
 			}
 			
-			string hostName = null;
-			hostName = ServerName;
-			int hostPort = 0;
-			hostPort = Port;
+			string hostName = ServerName;
+			int hostPort = Port;
 			
 			bool returnCode = sendRecordRequest(hostName, hostPort, hostSocket, EventDate, EventTime, vendor, product, recordSections);
 			
