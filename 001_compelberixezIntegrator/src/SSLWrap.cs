@@ -217,8 +217,8 @@ namespace com.pelberix.ezIntegrator
 				Open ();
 				// Send hello message to the server.
 				String message = "Hello from the client.";
-				byte[] messsage = Encoding.UTF8.GetBytes( message );
-				Write( messsage );
+				byte[] messageBytes = Encoding.UTF8.GetBytes( message );
+				Write( messageBytes );
 				byte[] buffer = new byte[4096];
 				int bytes = 0;
 				if (bytes == 0) {

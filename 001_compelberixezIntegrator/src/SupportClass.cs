@@ -87,7 +87,7 @@ namespace com.pelberix.ezIntegrator
 				if (currentPos >= chars.Length)
 					return false;
 				else
-				if (System.Array.IndexOf((System.Array) (delimiters.ToCharArray()), (System.Object) (chars[(int) currentPos])) != - 1 && includeDelims)
+				if (System.Array.IndexOf(delimiters.ToCharArray(), chars[currentPos]) != - 1 && includeDelims)
 					token = (chars[currentPos++]).ToString();
 				else
 					retVal = nextToken(ref token, delimiters.ToCharArray());
@@ -105,7 +105,7 @@ namespace com.pelberix.ezIntegrator
 				
 				// Skips leading delimiters; if only delimiters remain, the position is restored
 				// and false is returned.
-				while (System.Array.IndexOf((System.Array) delimiters, (System.Object) chars[(int) currentPos]) != - 1)
+				while (System.Array.IndexOf(delimiters, chars[currentPos]) != - 1)
 				{
 					if (++currentPos == chars.Length)
 					{
@@ -114,9 +114,9 @@ namespace com.pelberix.ezIntegrator
 					}
 				}
 				// Collects characters up to the next delimiter or the end of the input.
-				while (System.Array.IndexOf((System.Array) delimiters, (System.Object) chars[(int) currentPos]) == - 1)
+				while (System.Array.IndexOf(delimiters, chars[currentPos]) == - 1)
 				{
-					token = token + chars[(int) currentPos].ToString();
+					token = token + chars[currentPos].ToString();
 					
 					if (++currentPos == chars.Length)
 						break;
@@ -184,7 +184,7 @@ namespace com.pelberix.ezIntegrator
 					// Each read of Current consumes a token, while MoveNext does not advance.
 					System.String nextElement = "";
 					NextToken(ref nextElement);
-					return (System.Object) nextElement;
+					return nextElement;
 				}
 			}
 			

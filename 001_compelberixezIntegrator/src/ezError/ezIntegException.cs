@@ -110,11 +110,11 @@ namespace com.pelberix.ezIntegrator.ezError
 			string dateFormat = timeNow.ToString("yyyyMMdd_HHmmss");
 			// The timestamp goes before the last dot, or at the end when there is no dot. For
 			// example "ezIntegCSAPI.log" becomes "ezIntegCSAPI_20240101_120000.log".
-			int insertEquals = f.LastIndexOf(".");
-			if (insertEquals == -1){
-				insertEquals = f.Length;
+			int insertIndex = f.LastIndexOf(".");
+			if (insertIndex == -1){
+				insertIndex = f.Length;
 			}
-			m_FullFileName = f.Insert(insertEquals, "_"+ dateFormat);
+			m_FullFileName = f.Insert(insertIndex, "_"+ dateFormat);
 		}
 			
 		/// Opens the file.
