@@ -56,8 +56,8 @@ namespace com.pelberix.ezIntegrator.VIPMessage
 			TerminalID = StringBytes( ref offset, TerminalID_BYTES, true );
 			ApplicationID = StringBytes( ref offset, ApplicationID_BYTES, true );
 
-            offset = PasswordLength_OFFSET;string result = "";
-            result = fillPhrase( ref offset );
+            offset = PasswordLength_OFFSET;
+            string result = fillPhrase( ref offset );
             if( result.Length > 0 ) { Password = result; }
             result = fillPhrase( ref offset );
             if( result.Length > 0 ) { NewPassword = result; }

@@ -121,7 +121,7 @@ namespace com.pelberix.ezIntegrator.VIPMessage
 
         protected string fillPhrase(ref int offset) {
             string result = "";
-            byte PhraseLength = (byte)m_Data[offset];++offset;
+            byte PhraseLength = m_Data[offset];++offset;
             if( PhraseLength > 0 ) {
                 result = StringBytes( ref offset, LongPassword_BYTES, true );
             } else {

@@ -100,12 +100,12 @@ namespace com.pelberix.ezIntegrator.VIPMessage
             UserID = StringBytes( ref offset, UserID_BYTES, true );
             offset += EZINTEG_ADMINEX_ORIG_FIELD_BYTES;
             offset = Password_OFFSET;
-            Password = StringBytes( ref offset, UserID_BYTES, true );
+            Password = StringBytes( ref offset, Password_BYTES, true );
             offset = NewPassword_OFFSET;
-            NewPassword = StringBytes( ref offset, UserID_BYTES, true );
+            NewPassword = StringBytes( ref offset, Password_BYTES, true );
             offset += ACEE_BYTES;
             offset += REALM_NAME_BYTES;
-            ++offset;
+            offset += UseLocalUserIDs_BYTES;
             offset += ADMIN_HOST_PARAM_BYTES;
             offset += ADMIN_RACFUSERID_BYTES;
             offset += ADMIN_UNUSEDSECTION_BYTES;
