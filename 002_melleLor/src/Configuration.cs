@@ -67,9 +67,9 @@ namespace melleLor
 
         private void LoadConfig()
         {
-            if (!File.Exists(Program.xmlFile1)) return;
+            if (!File.Exists(Program.configFile)) return;
             XmlDocument doc = new XmlDocument();
-            doc.Load(Program.xmlFile1);
+            doc.Load(Program.configFile);
             for (int i = 0; i < serverBoxes.Length; i++)
             {
                 XmlNode server = doc.SelectSingleNode("/Configuration/TimeServers/Server" + (i + 1));
@@ -86,11 +86,11 @@ namespace melleLor
         private void SaveConfig()
         {
             XmlDocument doc = new XmlDocument();
-            if (File.Exists(Program.xmlFile1))
-                doc.Load(Program.xmlFile1);
+            if (File.Exists(Program.configFile))
+                doc.Load(Program.configFile);
             else
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(Program.xmlFile1));
+                Directory.CreateDirectory(Path.GetDirectoryName(Program.configFile));
                 doc.AppendChild(doc.CreateXmlDeclaration("1.0", "utf-8", null));
                 doc.AppendChild(doc.CreateElement("Configuration"));
             }
@@ -106,7 +106,7 @@ namespace melleLor
             XmlElement userValues = Child(doc.DocumentElement, "UserValues");
             Child(userValues, "ECCType").InnerText = eccTypeBox.Text;
             Child(userValues, "PassTimeoutMins").InnerText = timeoutBox.Value.ToString();
-            doc.Save(Program.xmlFile1);
+            doc.Save(Program.configFile);
         }
 
         /// <summary>The named child element, added when it is missing.</summary>

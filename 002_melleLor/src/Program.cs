@@ -21,7 +21,7 @@ namespace melleLor
     /// </summary>
     static class Program
     {
-        public static string xmlFile1 = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\ezPIVCard\Config.xml";
+        public static string configFile = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\ezPIVCard\Config.xml";
 
         /// <summary>
         /// The main entry point for the application.
@@ -45,14 +45,14 @@ namespace melleLor
                 myPivCard.myReader = myReader;
                 myPivCard.ctxBase = ctx;
                 
-                myPivCard.UserCardType = 3;
+                myPivCard.UserCardType = (int)CardType.PIVUnknown;
 
                 // No config file means "GUID"; a file without the ECCType node, or with any value
                 // other than GUID (case-insensitive), means "FP".
-                if (File.Exists(xmlFile1))
+                if (File.Exists(configFile))
                 {
                     XmlDocument doc = new XmlDocument();
-                    doc.Load(xmlFile1);
+                    doc.Load(configFile);
 
                     XmlNode n = doc.SelectSingleNode(@"/Configuration/UserValues/ECCType");
 
