@@ -99,7 +99,7 @@ namespace melleLor
                 {
                     logger.Info("EZPIV377: No AIA. Using CDP to get crl instead.");
                     logger.Info("EZPIV217: Card type is PIVC.");
-                    pivCard.UserCardType = 2;
+                    pivCard.UserCardType = (int)CardType.PIVCCard;
                 }
 
             }
@@ -236,7 +236,7 @@ namespace melleLor
 
                 try {
                     verOCSP = 1;
-                    certStatus = OCSPCheck1(pemPIVCertFile, issuerCertFinalName, ocspUrl,
+                    certStatus = OCSPCheck(pemPIVCertFile, issuerCertFinalName, ocspUrl,
                                              verOCSP, ref outMsg, ref errorMsg);
                 }
                 catch (PIVException) { throw; }
@@ -256,11 +256,10 @@ namespace melleLor
 
                 if (!pivCard.IsVirtualCard && File.Exists(issuerCertPEMFile))
                 {
-                    X509Certificate cert123 = new X509Certificate();
-                    cert123 = new X509Certificate(issuerCertPEMFile);
-                    X509Certificate2 x509cert2123 = new X509Certificate2(cert123);
+                    X509Certificate issuerCert = new X509Certificate(issuerCertPEMFile);
+                    X509Certificate2 issuerCert2 = new X509Certificate2(issuerCert);
 
-                    if (!setCardType(pivCard, x509cert2123))
+                    if (!setCardType(pivCard, issuerCert2))
                     {
                         logger.Error("EZPIV218: Unable to determine card type: PIV, PIVI or PIVC.");
                         message = "EZPIV218: Unable to determine card type: PIV, PIVI or PIVC.";
@@ -306,31 +305,29 @@ namespace melleLor
 
         private bool exportPIVIssuerCertFromStore(string certName, string fileName)
         {
-            StoreName storeName1 = StoreName.CertificateAuthority;
-            StoreLocation storeLocation1 = StoreLocation.CurrentUser;
-            X509Store xStore = new X509Store(storeName1, storeLocation1);
+            X509Store xStore = new X509Store(StoreName.CertificateAuthority, StoreLocation.CurrentUser);
 
             xStore.Open(OpenFlags.ReadOnly);
             X509Certificate2Collection certs = xStore.Certificates;
 
-            X509Certificate2 cert123 = null;
+            X509Certificate2 issuerCert = null;
 
             foreach (X509Certificate2 c in certs)
             {
                 string subj = c.SubjectName.Name;
                 if (subj.Equals(certName))
                 {
-                    cert123 = c;
+                    issuerCert = c;
                     break;
                 }
             }
 
             xStore.Close();
 
-            if (cert123 != null)
+            if (issuerCert != null)
             {
-                byte[] data123 = cert123.Export(X509ContentType.Cert);
-                File.WriteAllBytes(fileName, data123);
+                byte[] certData = issuerCert.Export(X509ContentType.Cert);
+                File.WriteAllBytes(fileName, certData);
                 return true;
             }
             return false;
@@ -540,12 +537,12 @@ namespace melleLor
             return true;
         }
 
-        private int OCSPCheck1(string certFile, string issuerCertFile, string url,
+        private int OCSPCheck(string certFile, string issuerCertFile, string url,
                                          int bverifyCertOCSPRes, ref string outMsg, ref string errorMsg)
         {
             int result = -1;
 
-            string strCertChainFile = VerifyChain1(certFile);
+            string strCertChainFile = VerifyChain(certFile);
             if (strCertChainFile != "" && strCertChainFile != "NotSignatureValid" && strCertChainFile != "Revoked")
             {
                 string cstFile = path + @"\certStatus.txt";
@@ -623,15 +620,14 @@ namespace melleLor
             return result;
         }
 
-        private string VerifyChain1(string certFile)
+        private string VerifyChain(string certFile)
         {
-            X509Certificate cert = new X509Certificate();
             string resultFile = "";
             try
             {
                 logger.Info("EZPIV165: Validating certificate chain.");
                 message = "EZPIV165: Validating certificate chain.";
-                cert = new X509Certificate(certFile);
+                X509Certificate cert = new X509Certificate(certFile);
                 X509Certificate2 x509cert2 = new X509Certificate2(cert);
                 if (EnhancedTraceOn) logger.Info("EZPIV En0002: About to build x509 chain for " + x509cert2.IssuerName.Name);
                 X509Chain ch = new X509Chain();
@@ -678,10 +674,9 @@ namespace melleLor
             try
             {
                 string eStr = ""; string chainFile = "";
-                X509Certificate cert = new X509Certificate();
                 foreach (X509ChainElement chEl in ch.ChainElements)
                 {
-                    cert = chEl.Certificate;
+                    X509Certificate cert = chEl.Certificate;
                     byte[] cd = cert.GetRawCertData();
                     string subj = cert.Subject;
                     int indexOfCN = subj.IndexOf("CN=");
@@ -690,14 +685,14 @@ namespace melleLor
 
                     string fName = subj.Substring(indexOfCN + 3, indexOfComma - indexOfCN - 3).Replace(' ', '-');
                     string tFileName = path + @"\" + fName;
-                    string tFileName1 = "PEM_" + fName;
+                    string pemFileName = "PEM_" + fName;
 
                     chainFile = path + @"\Pivcard-cert-chain";
                     File.WriteAllBytes(tFileName, cd);
 
 
-                    CryptoFuns.ConvertFromDer2Pem(tFileName, tFileName1, ref eStr, false, path);
-                    IEnumerable<string> text = File.ReadLines(path + @"\" + tFileName1);
+                    CryptoFuns.ConvertFromDer2Pem(tFileName, pemFileName, ref eStr, false, path);
+                    IEnumerable<string> text = File.ReadLines(path + @"\" + pemFileName);
                     File.AppendAllLines(chainFile, text);
                 }
                 return chainFile;
