@@ -176,19 +176,19 @@ namespace melleLor
         public static byte[] ConvertAsciiToEbcdic(byte[] asciiData)
         {
 
-            Encoding ebcdic = Encoding.ASCII;
-            Encoding ascii = Encoding.GetEncoding(0x025);
+            Encoding ascii = Encoding.ASCII;
+            Encoding ebcdic = Encoding.GetEncoding(0x025);
 
-            return System.Text.Encoding.Convert(ebcdic, ascii, asciiData);
+            return System.Text.Encoding.Convert(ascii, ebcdic, asciiData);
         }
 
         public static byte[] ConvertEbcdicToAscii(byte[] ebcdicData)
         {
 
-            Encoding ebcdic = Encoding.ASCII;
-            Encoding ascii = Encoding.GetEncoding(0x025);
+            Encoding ascii = Encoding.ASCII;
+            Encoding ebcdic = Encoding.GetEncoding(0x025);
 
-            return System.Text.Encoding.Convert(ascii, ebcdic, ebcdicData);
+            return System.Text.Encoding.Convert(ebcdic, ascii, ebcdicData);
         }
 
 
@@ -227,11 +227,11 @@ namespace melleLor
                 total = timeInseconds;
 
 
-            ulong z1 = (total / 600) * 600 + 300;
+            ulong roundedSeconds = (total / 600) * 600 + 300;
 
 
-            DateTime s = refTime.AddSeconds(z1).ToLocalTime();
-            return z1;
+            DateTime s = refTime.AddSeconds(roundedSeconds).ToLocalTime();
+            return roundedSeconds;
         }
 
         public static ulong GenerateDESKey(ulong roundedTime, byte[] SKID)
@@ -284,15 +284,15 @@ namespace melleLor
             Array.Copy(BitConverter.GetBytes(roundedTime), 0, aesHelper, 0, 4);
 
 
-            byte[] aesHelper1 = new byte[4];
+            byte[] reversedTime = new byte[4];
 
             for (int i = 0; i < 4; i++)
-                aesHelper1[3 - i] = aesHelper[i];
+                reversedTime[3 - i] = aesHelper[i];
 
 
             byte[] aesKey = new byte[32];
             for (int i = 0; i < 8; i++)
-                Array.Copy(aesHelper1, 0, aesKey, i * aesHelper.Length, aesHelper.Length);
+                Array.Copy(reversedTime, 0, aesKey, i * aesHelper.Length, aesHelper.Length);
 
 
             for (int i = 0; i < signedHashedSKID.Length; i++)
@@ -640,9 +640,9 @@ namespace melleLor
 
             if (timeInSecondsRound != 0)
             {
-                string favork = timeServers[0];
+                string firstServer = timeServers[0];
                 timeServers[0] = timeServers[index];
-                timeServers[index] = favork;
+                timeServers[index] = firstServer;
             }
 
 

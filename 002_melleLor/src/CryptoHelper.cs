@@ -377,9 +377,7 @@ namespace melleLor
             if (!sigAlg.Contains("ECDSA"))
             {
                 RSACryptoServiceProvider cryptoServiceProvider = (RSACryptoServiceProvider)cert2.PublicKey.Key;
-                bool result1 = false;
-                result1 = cryptoServiceProvider.VerifyHash(shaData, CryptoConfig.MapNameToOID("SHA1"), signature);
-                return result1;
+                return cryptoServiceProvider.VerifyHash(shaData, CryptoConfig.MapNameToOID("SHA1"), signature);
             }
             else  //not checking for ECDSA
                 return true;
