@@ -74,8 +74,8 @@ namespace melleLor
                 else // When the AIA doesn't load, we still try the cert against the CDP.
                 {
                     validAIA = false;
-                    string duff = "";
-                    if (!getCRLDist(cert, ref duff))
+                    string serialNumber = "";
+                    if (!getCRLDist(cert, ref serialNumber))
                     {
                         goodCDP = true;
                         eMess = message;
@@ -83,7 +83,7 @@ namespace melleLor
                     }
                     else
                     {
-                        eMess = "EZPIV339: CRL data indicates revoked cert.  CRL file is crlfile.crl. Cert serial number is: " + duff;
+                        eMess = "EZPIV339: CRL data indicates revoked cert.  CRL file is crlfile.crl. Cert serial number is: " + serialNumber;
                         return false;
                     }
                 }
@@ -164,10 +164,10 @@ namespace melleLor
             try
             {
                 System.Security.Cryptography.X509Certificates.X509Certificate cert = new System.Security.Cryptography.X509Certificates.X509Certificate(certData);
-                X509Certificate2 qed2 = new X509Certificate2(cert);
+                X509Certificate2 x509cert2 = new X509Certificate2(cert);
 
                 // For CRL distribution
-                System.Security.Cryptography.X509Certificates.X509Extension ext = qed2.Extensions.Cast<System.Security.Cryptography.X509Certificates.X509Extension>().FirstOrDefault(e => e.Oid.Value == "2.5.29.31");
+                System.Security.Cryptography.X509Certificates.X509Extension ext = x509cert2.Extensions.Cast<System.Security.Cryptography.X509Certificates.X509Extension>().FirstOrDefault(e => e.Oid.Value == "2.5.29.31");
 
                 // Make sure there's at least one CDP
                 if (ext == null || ext.RawData == null || ext.RawData.Length < 11)
@@ -189,7 +189,7 @@ namespace melleLor
                 Org.BouncyCastle.X509.X509Certificate realcert = certParser.ReadCertificate(certData);
 
                 // Get the serial number
-                CRLsn = qed2.GetSerialNumberString();
+                CRLsn = x509cert2.GetSerialNumberString();
 
                 if (EnhancedTrace)
                 {
@@ -224,7 +224,7 @@ namespace melleLor
                 // The CRL counts only when its issuer's signature checks out; Verify throws if not.
                 X509Chain issuerChain = new X509Chain();
                 issuerChain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
-                issuerChain.Build(qed2);
+                issuerChain.Build(x509cert2);
                 some_crl.Verify(Org.BouncyCastle.Security.DotNetUtilities.FromX509Certificate(issuerChain.ChainElements[1].Certificate).GetPublicKey());
                 Org.BouncyCastle.Utilities.Date.DateTimeObject nxtDt = some_crl.NextUpdate;
                 bool revocationFlag = some_crl.IsRevoked(realcert);

@@ -134,7 +134,7 @@ namespace melleLor
 
             try
             {
-                byte[] Tagx509Certificate14 = null;
+                byte[] certificateData = null;
                 int cutoffNumberx509 = 4;
                 if ((X509Cert != null) && (X509Cert.Length > 0))
                 {
@@ -143,9 +143,9 @@ namespace melleLor
                     List<BerTlv> bertlvx509 = BerTlv.parseTlv(byArrayx509);
                     BerTlv tlvcert = bertlvx509.Where(tlv => tlv.Tag == 0x70).First();
 
-                    Tagx509Certificate14 = Decompress(tlvcert.Value);
-                    if (Tagx509Certificate14 == null) Tagx509Certificate14 = tlvcert.Value;
-                    X509Cert = Tagx509Certificate14;
+                    certificateData = Decompress(tlvcert.Value);
+                    if (certificateData == null) certificateData = tlvcert.Value;
+                    X509Cert = certificateData;
                     // save it
                 }
 
@@ -169,11 +169,11 @@ namespace melleLor
                             //lop off first 4 bytes of FP
 
                             byte[] lopped = this.Fingerprint;
-                            byte[] loppedFXX = new byte[lopped.Length - 4];
-                            System.Array.Copy(lopped, 4, loppedFXX, 0, lopped.Length - 4);
+                            byte[] trimmed = new byte[lopped.Length - 4];
+                            System.Array.Copy(lopped, 4, trimmed, 0, lopped.Length - 4);
                             byte[] byAdd = new byte[1];
-                            this.Fingerprint = loppedFXX;
-                            IEnumerable<byte> q = (IEnumerable<byte>)Fingerprint;
+                            this.Fingerprint = trimmed;
+                            IEnumerable<byte> q = Fingerprint;
                             q = q.Concat(byAdd);
                             Fingerprint = q.ToArray<byte>();
 
@@ -386,7 +386,7 @@ namespace melleLor
 
             try
             {
-                byte[] Tagx509Certificate14 = null;
+                byte[] certificateData = null;
                 int cutoffNumberx509 = 4;
                 if ((X509Cert != null) && (X509Cert.Length > 0))
                 {
@@ -395,9 +395,9 @@ namespace melleLor
                     List<BerTlv> bertlvx509 = BerTlv.parseTlv(byArrayx509);
                     BerTlv tlvcert = bertlvx509.Where(tlv => tlv.Tag == 0x70).First();
 
-                    Tagx509Certificate14 = Decompress(tlvcert.Value);
-                    if (Tagx509Certificate14 == null) Tagx509Certificate14 = tlvcert.Value;
-                    X509Cert = Tagx509Certificate14;
+                    certificateData = Decompress(tlvcert.Value);
+                    if (certificateData == null) certificateData = tlvcert.Value;
+                    X509Cert = certificateData;
                     // save it
 
                     return SaveCertAuth(X509Cert);
@@ -1075,7 +1075,7 @@ namespace melleLor
             {
                 try
                 {
-                    byte[] Tagx509Certificate14 = null;
+                    byte[] certificateData = null;
                     int cutoffNumberx509 = 4;
                     if ((X509Cert != null) && (X509Cert.Length > 0))
                     {
@@ -1084,9 +1084,9 @@ namespace melleLor
                         List<BerTlv> bertlvx509 = BerTlv.parseTlv(byArrayx509);
                         BerTlv tlvcert = bertlvx509.Where(tlv => tlv.Tag == 0x70).First();
 
-                        Tagx509Certificate14 = Decompress(tlvcert.Value);
-                        if (Tagx509Certificate14 == null) Tagx509Certificate14 = tlvcert.Value;
-                        X509Cert = Tagx509Certificate14;
+                        certificateData = Decompress(tlvcert.Value);
+                        if (certificateData == null) certificateData = tlvcert.Value;
+                        X509Cert = certificateData;
                     }
 
                     string folder = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\ezPIVCard";

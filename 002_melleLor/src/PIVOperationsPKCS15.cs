@@ -343,16 +343,16 @@ namespace melleLor
             string keyFileName = GetVSCData(rdrStr, readerNum, ref error);
             if ( File.Exists(keyFileName) ) 
             {
-            X509Certificate xMum = new X509Certificate();
-            xMum.Import(keyFileName);
-            X509Cert = xMum.GetRawCertData();
-            X509Certificate2 x509cert2 = new X509Certificate2(xMum);
+            X509Certificate x509cert = new X509Certificate();
+            x509cert.Import(keyFileName);
+            X509Cert = x509cert.GetRawCertData();
+            X509Certificate2 x509cert2 = new X509Certificate2(x509cert);
             if (X509Cert == null)
             {
                 return false;
             }
           
-            if( checkExpired(xMum,x509cert2 ) )
+            if( checkExpired(x509cert,x509cert2 ) )
             {
                 return false;
             }
@@ -361,7 +361,7 @@ namespace melleLor
 
             if (LogObjects)
             {
-                Logger.Info(string.Format("EZPIV151: VSC x.509 subject: {0}", xMum.Subject));
+                Logger.Info(string.Format("EZPIV151: VSC x.509 subject: {0}", x509cert.Subject));
             }
             }
             return true;

@@ -306,7 +306,7 @@ namespace melleLor
         protected uint ListReaders(ref List<string> readers, ref string error)
         {
             uint pivRet;
-            uint CArcofCarc = 32; //PIV_UNKNOWN
+            uint rc = 32; //PIV_UNKNOWN
 
             // Same request frame as Connect builds, but with a zero-length reader name; with
             // connection mode 1 the DLL answers with a null-separated list of reader names.
@@ -319,15 +319,15 @@ namespace melleLor
                 Array.Copy(inData, outData, 7);
                 // The list comes back in outData, which is sized at 5000 bytes; outLength tells
                 // the DLL how much room there is.
-                CArcofCarc = Win32Functions.pivConnect(1, outData, ref outLength, out pivRet);
-                if (CArcofCarc == 0) //PIV_OK
+                rc = Win32Functions.pivConnect(1, outData, ref outLength, out pivRet);
+                if (rc == 0) //PIV_OK
                 {
-                    string readeso = Encoding.ASCII.GetString(outData);
+                    string readerNames = Encoding.ASCII.GetString(outData);
                     // Splitting on NUL yields empty strings between and after names, including
                     // trailing unused buffer space; those are dropped.
-                    string[] idelso = readeso.Split('\0');
-                    for (int rum = 0; rum < idelso.Length; rum++)
-                        if (idelso[rum].Length > 0) readers.Add(idelso[rum]);
+                    string[] names = readerNames.Split('\0');
+                    for (int i = 0; i < names.Length; i++)
+                        if (names[i].Length > 0) readers.Add(names[i]);
                 }
             }
             catch (Exception)
@@ -336,7 +336,7 @@ namespace melleLor
                 // 99, which GetReaderInfo turns into a reader error.
                 return 99; //Dll not found
             }
-            return CArcofCarc;
+            return rc;
         }
 
         protected uint Connect(out uint CardHandle, string sReader, ref string error)
@@ -387,15 +387,15 @@ namespace melleLor
 
             byte[] byteReq = new byte[] { 0xA0, 0x00, 0x00, 0x03, 0x08, 0x00, 0x00, 0x10, 0x00, 0x01, 0x00 };
             byte[] byteAns;
-            uint byteAnsLenk = 0;
+            uint byteAnsLen = 0;
 
             // The first call passes a null buffer so that the DLL reports the required size
-            // through byteAnsLenk.
-            pivRet = Win32Functions.pivSelectCardApplication(CardHandle, byteReq, 11, null, ref byteAnsLenk);
+            // through byteAnsLen.
+            pivRet = Win32Functions.pivSelectCardApplication(CardHandle, byteReq, 11, null, ref byteAnsLen);
             if (pivRet == 20) //PIV_INSUFFICIENT_BUFFER
             {
-                byteAns = new byte[byteAnsLenk];
-                pivRet = Win32Functions.pivSelectCardApplication(CardHandle, byteReq, 11, byteAns, ref byteAnsLenk);
+                byteAns = new byte[byteAnsLen];
+                pivRet = Win32Functions.pivSelectCardApplication(CardHandle, byteReq, 11, byteAns, ref byteAnsLen);
                 if (pivRet != 0)
                     error = GetErrorMsg(pivRet);
             }

@@ -138,7 +138,7 @@ namespace melleLor
 
             e.Result = this.ReaderThread.EndOfProcessResult;
 
-        } //backgroundWoker1_DoWork
+        } //backgroundWorker1_DoWork
 
         private void BackgroundWorker1_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
@@ -791,7 +791,7 @@ namespace melleLor
 
                     if (timeServNodes != null)
                     {
-                        XmlNode wnode = doc.SelectSingleNode("/Configuration");
+                        XmlNode configNode = doc.SelectSingleNode("/Configuration");
                         XmlNode newNode = doc.CreateNode(XmlNodeType.Element, "RacfHostEntry", null);
                         XmlElement friendName = doc.CreateElement("FriendlyName");
                         XmlElement hostip = doc.CreateElement("HostIP");
@@ -804,11 +804,11 @@ namespace melleLor
                         while (true)
                         {
                             var removed = false;
-                            foreach (XmlNode node in wnode.ChildNodes)
+                            foreach (XmlNode node in configNode.ChildNodes)
                             {
                                 if (node.Name == "RacfHostEntry")
                                 {
-                                    wnode.RemoveChild(node);
+                                    configNode.RemoveChild(node);
                                     removed = true;
                                     break;
                                 }
@@ -822,16 +822,16 @@ namespace melleLor
 
                         // New entries are added as children of /Configuration, after the nodes
                         // that were kept.
-                        using (XmlWriter newbieNode = wnode.CreateNavigator().AppendChild())
+                        using (XmlWriter hostEntry = configNode.CreateNavigator().AppendChild())
                         {
                             foreach (string str in al)
                             {
-                                newbieNode.WriteStartElement("RacfHostEntry");
+                                hostEntry.WriteStartElement("RacfHostEntry");
                                 string[] strings = str.Split(delimitTab);
-                                newbieNode.WriteElementString("FriendlyName", strings[0]);
-                                newbieNode.WriteElementString("HostIP", strings[1]);
-                                newbieNode.WriteElementString("Port", strings[2]);
-                                newbieNode.WriteEndElement();
+                                hostEntry.WriteElementString("FriendlyName", strings[0]);
+                                hostEntry.WriteElementString("HostIP", strings[1]);
+                                hostEntry.WriteElementString("Port", strings[2]);
+                                hostEntry.WriteEndElement();
                             }
                         }
 

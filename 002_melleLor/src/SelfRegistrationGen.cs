@@ -215,8 +215,8 @@ namespace melleLor
             ezMB.TopMost = true;
 
             // Variables used for fingerprint logging
-            String fp0000 = null;
-            String fpinfo0 = "";
+            String fpData = null;
+            String fpInfo = "";
             bool displayFP = false;
 
             logger.Info("Current path = " + path);
@@ -244,10 +244,10 @@ namespace melleLor
                 {
                     toolStripStatusLabel1Text = "EZPIV Fp0000: Creating test log for fingerprint debug.  May take several minutes...";
                     bw.ReportProgress(0);
-                    fp0000 = CryptoFuns.GetFPData("2.16.840.1.101.3.7.2.96.16", pinTextBoxText, readerNumber, ref fpinfo0);
-                    if (fp0000 != null)
+                    fpData = CryptoFuns.GetFPData("2.16.840.1.101.3.7.2.96.16", pinTextBoxText, readerNumber, ref fpInfo);
+                    if (fpData != null)
                     {
-                        logger.Info("EZPIV Fp0001: Fingerprint info_01: " + fp0000);
+                        logger.Info("EZPIV Fp0001: Fingerprint info_01: " + fpData);
                     }
                 }
 
@@ -428,17 +428,17 @@ namespace melleLor
                 
 
                 // Check the PivsigValue
-                string pivResultsString1;
-                pivResultsString1 = RetrievePivsig(commandCompareSig, hostTextBoxText, portInt);
+                string pivResultsString;
+                pivResultsString = RetrievePivsig(commandCompareSig, hostTextBoxText, portInt);
                 // An empty result means RetrievePivsig has already reported an error or an expired
                 // password.
-                if (pivResultsString1 == "")
+                if (pivResultsString == "")
                 {
                     return false;
                 }
                 // If the listing contains the ESM's marker word, the user already has a stored
                 // signature. The user must confirm before it is overwritten.
-                if (pivResultsString1.Contains(luResultsCompare))
+                if (pivResultsString.Contains(luResultsCompare))
                 {
                     string signaturepopup = "EZPIV135: This user already has a PIV Signature value. Continue registration?";
                     string signaturecaption = "Alert";

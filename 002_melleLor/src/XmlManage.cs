@@ -22,10 +22,10 @@ namespace melleLor
                 {
                     XmlDocument doc = new XmlDocument();
                     doc.Load(xmlLoc);
-                    XmlNode messengerNode = doc.SelectSingleNode("/Configuration/UserValues/DebugObj");
-                    if (messengerNode != null)
+                    XmlNode debugNode = doc.SelectSingleNode("/Configuration/UserValues/DebugObj");
+                    if (debugNode != null)
                     {
-                        if (messengerNode.InnerText.ToUpper() == "YES")
+                        if (debugNode.InnerText.ToUpper() == "YES")
                         {
                             return true;
                         }
@@ -57,16 +57,16 @@ namespace melleLor
                 if (System.IO.File.Exists(xmlLoc))
                 {
                     doc.Load(xmlLoc);
-                    XmlNodeList tntValues = doc.GetElementsByTagName("UserValues");
-                    if (tntValues != null)
+                    XmlNodeList userValues = doc.GetElementsByTagName("UserValues");
+                    if (userValues != null)
                     {
-                        foreach (XmlNode value in tntValues)
+                        foreach (XmlNode value in userValues)
                         {
-                            foreach (XmlNode tnode2 in value.ChildNodes)
+                            foreach (XmlNode childNode in value.ChildNodes)
                             {
-                                if (tnode2.Name == "ECCType")
+                                if (childNode.Name == "ECCType")
                                 {
-                                    tnode2.InnerText = "GUID";
+                                    childNode.InnerText = "GUID";
                                 }
                             }
                         }
