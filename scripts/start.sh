@@ -9,6 +9,6 @@ trap 'bash scripts/services.sh stop' EXIT
 bash scripts/services.sh start
 if [ ! -f "$HOME/ezPIVCard/Config.xml" ]; then
     mkdir -p "$HOME/ezPIVCard"
-    cp 002_melleLor/Config.xml "$HOME/ezPIVCard/Config.xml"
+    cp melleLor/Config.xml "$HOME/ezPIVCard/Config.xml"
 fi
-(cd 002_melleLor/bin/Debug/net48 && PATH="$PWD:$PATH" mono ezPIVCard.exe)
+(cd melleLor/bin/Debug/net48 && PATH="$PWD:$PATH" mono ezPIVCard.exe)

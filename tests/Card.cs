@@ -49,7 +49,7 @@ namespace Security.Tests
         public static void UseFirstRunConfig()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(ConfigFile));
-            File.Copy(Path.Combine(Host.RunDir, "..", "..", "002_melleLor", "Config.xml"), ConfigFile, true);
+            File.Copy(Path.Combine(Host.RunDir, "..", "..", "melleLor", "Config.xml"), ConfigFile, true);
         }
 
         /// <summary>
