@@ -19,7 +19,7 @@ namespace melleLor
                     PIVObject PIVTemp = new PIVObject();
                     if (PIVTemp.corpCardFull(pivCard.ChuidFascn))
                     {
-                        FascnAgencyData = 2;
+                        FascnAgencyData = (int)FascnAgencyCodes.Agency14Nines;
                         eMessage = "EZPIV346: This FASCN has 14 bcd - 9's: Agency/System/Credential codes. ";
                         eMessageType = "info";
                         Console.WriteLine("This FASCN has 14 bcd - 9's: Agency/System/Credential codes. ");
@@ -28,7 +28,7 @@ namespace melleLor
                     {
                         if (PIVTemp.corpCardPart(pivCard.ChuidFascn))
                         {
-                            FascnAgencyData = 1;
+                            FascnAgencyData = (int)FascnAgencyCodes.AgencyNonFederal;
                             eMessage = "EZPIV347: This FASCN has 4 bcd - 9's: Agency code . ";
                             eMessageType = "info";
                             Console.WriteLine("This has 4 bcd - 9's: Agency code. ");
@@ -36,7 +36,7 @@ namespace melleLor
                         }
                         else
                         {
-                            FascnAgencyData = 0;
+                            FascnAgencyData = (int)FascnAgencyCodes.AgencyFederal;
                             eMessage = "EZPIV348: This FASCN is from a non-corp card. ";
                             eMessageType = "info";
                             Console.WriteLine("This FASCN is from a non-corp card.");
@@ -47,9 +47,9 @@ namespace melleLor
                     throw new PIVException("EZPIV234: Error in loadAgencyObject method. ChuidFascn is null. ");
                 return FascnAgencyData;
             }
-            catch (System.Exception eye)
+            catch (System.Exception ex)
             {
-                throw new PIVException("EZPIV235: Error in loadAgencyObject method. Exception: " + eye.Message + eye);
+                throw new PIVException("EZPIV235: Error in loadAgencyObject method. Exception: " + ex.Message + ex);
                
             }
         }

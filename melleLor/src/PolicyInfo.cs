@@ -21,7 +21,7 @@ namespace melleLor
         public int GetPolicyInfo(X509Certificate2 x509cert2)
         {
             // Stays 0 when no branch matches, so an unrecognised result is reported as PIVC.
-            int type1count = 0; 
+            int policyType = 0; 
             try
             {
 
@@ -29,20 +29,20 @@ namespace melleLor
                  
                 if(x == "PIVC")
                 {
-                    type1count = 0;
+                    policyType = 0;
                     Console.WriteLine("No piv policy oids found. Setting to type PIVC. ");
                 }
                 if (x == "PIV")
                 {
-                    type1count = 2;
+                    policyType = 2;
                     Console.WriteLine("we found a policy match. Type PIV. ");
                 }               
                 if (x == "PIVI")
                 {
-                    type1count = 1;
+                    policyType = 1;
                     Console.WriteLine("we found a policy match. Type PIVI. ");
                 }
-                return type1count;
+                return policyType;
             }
             catch (Exception e)
             {
@@ -77,12 +77,12 @@ namespace melleLor
                 
                 //PIV first -- we want the most specific type
 
-                if (bcExtend(FPKIOids, certificate))
+                if (HasPolicyOid(FPKIOids, certificate))
                 {
                     return "PIV";
                 }
 
-                if (bcExtend(PIVIOids, certificate))
+                if (HasPolicyOid(PIVIOids, certificate))
                 {
                     return "PIVI";
                 }
@@ -106,10 +106,10 @@ namespace melleLor
         /// If the structure changes it's possible it could stop recognizing the Object identifier, but
         /// it will not fail for further Object Identifiers.
         /// </summary>
-        /// <param name="FPKIOids"></param>
+        /// <param name="oids"></param>
         /// <param name="certificate"></param>
         /// <returns></returns>
-        protected bool bcExtend(String[] FPKIOids, X509Certificate2 certificate)
+        protected bool HasPolicyOid(String[] oids, X509Certificate2 certificate)
         {          
             // Any parse or read error is swallowed and reported as no match, so a malformed
             // extension makes the caller fall through to the next list or to PIVC.
@@ -166,7 +166,7 @@ namespace melleLor
                         {
                             for(int i = 0; i < foundObjects.Count; i++)
                             {
-                                if (IsOIDInList(foundObjects[i].Id, FPKIOids))
+                                if (IsOIDInList(foundObjects[i].Id, oids))
                                 {
                                     Console.WriteLine("oid is: {0}", foundObjects[i].Id);
                                     //only need one oid to prove type.
@@ -198,9 +198,9 @@ namespace melleLor
         /// Exact, case-sensitive string comparison of dotted identifiers;
         /// "2.16.840.1.101.3.2.1.3.1" does not match "2.16.840.1.101.3.2.1.3.13".
         /// </summary>
-        protected bool IsOIDInList(String policyOid, String[] FPKIOids)
+        protected bool IsOIDInList(String policyOid, String[] oids)
         {
-            if (FPKIOids.Contains(policyOid)) {
+            if (oids.Contains(policyOid)) {
                 return true;
             }
             return false; }

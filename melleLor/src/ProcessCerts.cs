@@ -733,7 +733,7 @@ namespace melleLor
                 PolicyInfo pi = new PolicyInfo();
                 int policyValue = pi.GetPolicyInfo(x509cert2);
 
-                if (FascnAgencyData == 0)
+                if (FascnAgencyData == (int)FascnAgencyCodes.AgencyFederal)
                 {
                     if (policyValue == 2)
                     {
@@ -751,7 +751,7 @@ namespace melleLor
                         return false;
                     }
                 }
-                else if (FascnAgencyData == 2 || FascnAgencyData == 1)
+                else if (FascnAgencyData == (int)FascnAgencyCodes.Agency14Nines || FascnAgencyData == (int)FascnAgencyCodes.AgencyNonFederal)
                 {
                     if (policyValue == 1)
                     {
