@@ -438,9 +438,7 @@ namespace melleLor
             {
                 RSACryptoServiceProvider csp = (RSACryptoServiceProvider)cert2.PublicKey.Key;
 
-                bool verificationResult = false;
-
-                verificationResult = csp.VerifyHash(hashText, CryptoConfig.MapNameToOID("SHA1"), signature);
+                bool verificationResult = csp.VerifyHash(hashText, CryptoConfig.MapNameToOID("SHA1"), signature);
 
 
 

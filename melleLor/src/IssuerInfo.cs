@@ -55,7 +55,7 @@ namespace melleLor
                     {
                         ocspUrl = ocspUrls[0];
                         if (Etrace)
-                            logger.Info("EZPIV En0019: OCSP Url found: " + ocspUrls[0].ToString());
+                            logger.Info("EZPIV En0019: OCSP Url found: " + ocspUrls[0]);
                     }
                     else
                         logger.Error("EZPIV336: No OCSP retrieved");
@@ -66,7 +66,7 @@ namespace melleLor
                     else
                     {
                         if (Etrace)
-                            logger.Info("EZPIV En0020: CA issuer Url found: " + caIssuerUrls[0].ToString());
+                            logger.Info("EZPIV En0020: CA issuer Url found: " + caIssuerUrls[0]);
                     }
                     eMess = message;
                     return true;

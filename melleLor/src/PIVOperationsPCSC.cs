@@ -861,9 +861,7 @@ namespace melleLor
             {
 
                 // PIV card
-                byte[] discoveryTag = null;
-
-                discoveryTag = new byte[] { 0x5C, 0x01, 0x7E };
+                byte[] discoveryTag = new byte[] { 0x5C, 0x01, 0x7E };
 
 
 

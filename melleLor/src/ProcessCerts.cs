@@ -344,8 +344,7 @@ namespace melleLor
             {
                 if (caIssuerUrls[i].StartsWith("http://", StringComparison.OrdinalIgnoreCase))
                 {
-                    string t;
-                    t = caIssuerUrls[i];
+                    string t = caIssuerUrls[i];
                     caIssuerUrls.RemoveAt(i);
                     caIssuerUrls.Insert(0, t);
                     break;

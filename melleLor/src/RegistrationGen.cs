@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using ezMessageBox = melleLor.ezMessageBox; //EZPIV-587
 
 namespace melleLor
 {
@@ -141,7 +140,7 @@ namespace melleLor
         public void GenerateRegistration(IPivCard pivCard)
         {
             Version verInfo = new Version();
-            string GC_ezPIVVersion = verInfo.ProdVersion.ToString();
+            string GC_ezPIVVersion = verInfo.ProdVersion;
 
             logger.Info("EZPIV000: Version " + GC_ezPIVVersion + " Registration page.");
 

@@ -207,7 +207,7 @@ namespace melleLor
         {
             // Get version for log output
             Version version = new Version();
-            string prodVersion = version.ProdVersion.ToString();
+            string prodVersion = version.ProdVersion;
             logger.Info("EZPIV000: Version " + prodVersion + " Self Registration page.");
 
             // Create MessageBox object to enable TopMost
@@ -428,8 +428,7 @@ namespace melleLor
                 
 
                 // Check the PivsigValue
-                string pivResultsString;
-                pivResultsString = RetrievePivsig(commandCompareSig, hostTextBoxText, portInt);
+                string pivResultsString = RetrievePivsig(commandCompareSig, hostTextBoxText, portInt);
                 // An empty result means RetrievePivsig has already reported an error or an expired
                 // password.
                 if (pivResultsString == "")

@@ -411,7 +411,7 @@ namespace melleLor
 
             // get version number
             Version version = new Version();
-            string thisVersion = version.ProdVersion.ToString();
+            string thisVersion = version.ProdVersion;
             this.logger.Info("EZPIV000: Version " + thisVersion);
 
             // check config.xml
@@ -495,7 +495,7 @@ namespace melleLor
             this.logger.Info("EZPIV311: Getting Time data.... ");
 
             string TimeServer = string.Empty;
-            string timeServerOrig = myTimeServers[0].ToString();
+            string timeServerOrig = myTimeServers[0];
 
             ulong timeserverResult = CryptoFuns.GetTimeRounded(ref myTimeServers, ref TimeServer);
             if (timeserverResult == 0)
@@ -511,16 +511,16 @@ namespace melleLor
                 this.logger.Info("EZPIV312: TimeServer data retrieved...");
 
                 // save timeserver used if different than the original...
-                if (timeServerOrig != myTimeServers[0].ToString())
+                if (timeServerOrig != myTimeServers[0])
                 {
                     this.reorderXml(myTimeServers);
-                    this.toolStripStatusLabel1Text = "EZPIV201: Using Timeserver : " + myTimeServers[0].ToString() + " instead of " + timeServerOrig;
-                    this.logger.Info("EZPIV201: Using Timeserver : " + myTimeServers[0].ToString() + " instead of " + timeServerOrig);
+                    this.toolStripStatusLabel1Text = "EZPIV201: Using Timeserver : " + myTimeServers[0] + " instead of " + timeServerOrig;
+                    this.logger.Info("EZPIV201: Using Timeserver : " + myTimeServers[0] + " instead of " + timeServerOrig);
                 }
                 else
                 {
-                    this.toolStripStatusLabel1Text = "EZPIV201: Using Timeserver : " + myTimeServers[0].ToString();
-                    this.logger.Info("EZPIV201: Using Timeserver : " + myTimeServers[0].ToString());
+                    this.toolStripStatusLabel1Text = "EZPIV201: Using Timeserver : " + myTimeServers[0];
+                    this.logger.Info("EZPIV201: Using Timeserver : " + myTimeServers[0]);
                 }
 
                 // convert out to decimal values
@@ -566,15 +566,15 @@ namespace melleLor
                 this.pinTextBoxText = string.Empty;
 
                 // report the timeserver used
-                if (timeServerOrig != myTimeServers[0].ToString())
+                if (timeServerOrig != myTimeServers[0])
                 {
-                    this.toolStripStatusLabel1Text = "EZPIV156: PIV Pass generated at: " + this.tokenDateTimeText + " using TimeServer " + myTimeServers[0].ToString() + " instead of " + timeServerOrig;
-                    this.logger.Info("EZPIV156: PIV Pass generated at: " + this.tokenDateTimeText + " using TimeServer " + myTimeServers[0].ToString() + " instead of " + timeServerOrig);
+                    this.toolStripStatusLabel1Text = "EZPIV156: PIV Pass generated at: " + this.tokenDateTimeText + " using TimeServer " + myTimeServers[0] + " instead of " + timeServerOrig;
+                    this.logger.Info("EZPIV156: PIV Pass generated at: " + this.tokenDateTimeText + " using TimeServer " + myTimeServers[0] + " instead of " + timeServerOrig);
                 }
                 else
                 {
-                    this.toolStripStatusLabel1Text = "EZPIV156: PIV Pass generated at: " + this.tokenDateTimeText + " using TimeServer " + myTimeServers[0].ToString();
-                    this.logger.Info("EZPIV156: PIV Pass generated at: " + this.tokenDateTimeText + " using TimeServer " + myTimeServers[0].ToString());
+                    this.toolStripStatusLabel1Text = "EZPIV156: PIV Pass generated at: " + this.tokenDateTimeText + " using TimeServer " + myTimeServers[0];
+                    this.logger.Info("EZPIV156: PIV Pass generated at: " + this.tokenDateTimeText + " using TimeServer " + myTimeServers[0]);
                 }
 
                 // close out card...
