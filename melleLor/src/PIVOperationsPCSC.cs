@@ -30,7 +30,7 @@ namespace melleLor
         public byte[] DiscoObject { get; private set; }
 
         public byte pinType { get; private set; }  // 0x80 = application pin, 0x00 = global pin
-        public static int cardType = 3;  // default value = Iso7816.IsoCase.ShortEncoded_Case_3 = 3
+        public static int cardType = (int)IsoCase.ShortEncoded_Case_3;  // default value = Iso7816.IsoCase.ShortEncoded_Case_3 = 3
         // Iso7816.IsoCase.ExtendedEncoded_Case_6 = 6
         public static int readerValue = 0; // default value
         public static string selectedReaderName = "";
@@ -215,10 +215,10 @@ namespace melleLor
                                     Console.WriteLine(ErrorMessageToDisplay);
 
 
-                                    chuidFascnStr = byteArrayToString(FingerprintFascn).ToUpper();
+                                    string fpFascnStr = byteArrayToString(FingerprintFascn).ToUpper();
                                     if (LogObjects)
                                     {
-                                        ErrorMessageToDisplay = "EZPIV En0123: FP FASCN value: = " + chuidFascnStr;
+                                        ErrorMessageToDisplay = "EZPIV En0123: FP FASCN value: = " + fpFascnStr;
                                         Logger.Info(ErrorMessageToDisplay);
                                     }
                                     Console.WriteLine(ErrorMessageToDisplay);
@@ -588,7 +588,7 @@ namespace melleLor
                            releaseContextOnDispose: false))
                 {
 
-                CommandApdu GetChuidData = new CommandApdu(cardType == 3 ? IsoCase.ShortEncoded_Case_3 : IsoCase.ExtendedEncoded_Case_6, isoReader.ActiveProtocol)
+                CommandApdu GetChuidData = new CommandApdu(cardType == (int)IsoCase.ShortEncoded_Case_3 ? IsoCase.ShortEncoded_Case_3 : IsoCase.ExtendedEncoded_Case_6, isoReader.ActiveProtocol)
                 {
                     CLA = 0x00,
                     Instruction = InstructionCode.GetData,
@@ -763,7 +763,7 @@ namespace melleLor
                            protocol: SCardProtocol.Any,
                            releaseContextOnDispose: false))
                 {
-                    CommandApdu GetFingerprintData = new CommandApdu(cardType == 3 ? IsoCase.ShortEncoded_Case_3 : IsoCase.ExtendedEncoded_Case_6, isoReader.ActiveProtocol)
+                    CommandApdu GetFingerprintData = new CommandApdu(cardType == (int)IsoCase.ShortEncoded_Case_3 ? IsoCase.ShortEncoded_Case_3 : IsoCase.ExtendedEncoded_Case_6, isoReader.ActiveProtocol)
                     {
                         CLA = 0x00,
                         Instruction = InstructionCode.GetData,
@@ -992,7 +992,7 @@ namespace melleLor
                            releaseContextOnDispose: false))
                 {
 
-                    CommandApdu GetCertificateData = new CommandApdu(cardType == 3 ? IsoCase.ShortEncoded_Case_3 : IsoCase.ExtendedEncoded_Case_6, isoReader.ActiveProtocol)
+                    CommandApdu GetCertificateData = new CommandApdu(cardType == (int)IsoCase.ShortEncoded_Case_3 ? IsoCase.ShortEncoded_Case_3 : IsoCase.ExtendedEncoded_Case_6, isoReader.ActiveProtocol)
                     {
                         CLA = 0x00,
                         Instruction = InstructionCode.GetData,
@@ -1124,7 +1124,7 @@ namespace melleLor
                            protocol: SCardProtocol.Any,
                            releaseContextOnDispose: false))
                 {
-                    CommandApdu GetCertificateData = new CommandApdu(cardType == 3 ? IsoCase.ShortEncoded_Case_3 : IsoCase.ExtendedEncoded_Case_6, isoReader.ActiveProtocol)
+                    CommandApdu GetCertificateData = new CommandApdu(cardType == (int)IsoCase.ShortEncoded_Case_3 ? IsoCase.ShortEncoded_Case_3 : IsoCase.ExtendedEncoded_Case_6, isoReader.ActiveProtocol)
                     {
                         CLA = 0x00,
                         Instruction = InstructionCode.GetData,

@@ -313,10 +313,10 @@ namespace melleLor
                 } //userRACFIDTextBox.Text.Length
 
                 // To check for whether the RACF ID has more than required or limited number of characters
-                if (idTextBox.Text.Length > 8)
+                if (idTextBox.Text.Length > PIVAuthApp.MAX_USERID_LEN)
                 {
                     // 8 matches the MaxLength that the designer sets on idTextBox.
-                    ShowMeTheMessage("EZPIV101" + ": RACF ID cannot be more than " + 8 + " characters.");
+                    ShowMeTheMessage("EZPIV101" + ": RACF ID cannot be more than " + PIVAuthApp.MAX_USERID_LEN + " characters.");
                     this.ActiveControl = this.idTextBox;
                     return tbret;
                 } //userRACFIDTextBox.Text.Length
@@ -330,11 +330,11 @@ namespace melleLor
                 } //userPassTextBox.Text.Length
 
                 // To check for whether the password or passphrase is too long
-                if (userPassTextBox.Text.Length > 100)
+                if (userPassTextBox.Text.Length > PIVAuthApp.MAX_PASSPHRASE_LEN)
                 {
                     // 100 matches the MaxLength set in passphrase mode. In password mode the box
                     // itself stops input at 8 characters.
-                    ShowMeTheMessage("EZPIV103" + ": RACF Password/Passphrase cannot be more than " + 100 + " characters.");
+                    ShowMeTheMessage("EZPIV103" + ": RACF Password/Passphrase cannot be more than " + PIVAuthApp.MAX_PASSPHRASE_LEN + " characters.");
                     this.ActiveControl = this.userPassTextBox;
                     return tbret;
                 } //userPassTextBox.Text.Length
@@ -822,16 +822,16 @@ namespace melleLor
 
                         // New entries are added as children of /Configuration, after the nodes
                         // that were kept.
-                        using (XmlWriter hostEntry = configNode.CreateNavigator().AppendChild())
+                        using (XmlWriter hostWriter = configNode.CreateNavigator().AppendChild())
                         {
                             foreach (string str in al)
                             {
-                                hostEntry.WriteStartElement("RacfHostEntry");
+                                hostWriter.WriteStartElement("RacfHostEntry");
                                 string[] strings = str.Split(delimitTab);
-                                hostEntry.WriteElementString("FriendlyName", strings[0]);
-                                hostEntry.WriteElementString("HostIP", strings[1]);
-                                hostEntry.WriteElementString("Port", strings[2]);
-                                hostEntry.WriteEndElement();
+                                hostWriter.WriteElementString("FriendlyName", strings[0]);
+                                hostWriter.WriteElementString("HostIP", strings[1]);
+                                hostWriter.WriteElementString("Port", strings[2]);
+                                hostWriter.WriteEndElement();
                             }
                         }
 
@@ -842,23 +842,23 @@ namespace melleLor
                     {
                         // This rewrite keeps only the host entries. Anything else in the old file
                         // is dropped.
-                        using (XmlWriter newsb = XmlWriter.Create(xmlFile))
+                        using (XmlWriter newWriter = XmlWriter.Create(xmlFile))
                         {
-                            newsb.WriteStartDocument();
-                            newsb.WriteStartElement("Configuration");
+                            newWriter.WriteStartDocument();
+                            newWriter.WriteStartElement("Configuration");
                             foreach (string str in al)
                             {
-                                newsb.WriteStartElement("RacfHostEntry");
+                                newWriter.WriteStartElement("RacfHostEntry");
                                 string[] strings = str.Split(delimitTab);
 
-                                newsb.WriteElementString("FriendlyName", strings[0]);
-                                newsb.WriteElementString("HostIP", strings[1]);
-                                newsb.WriteElementString("Port", strings[2]);
-                                newsb.WriteEndElement();
+                                newWriter.WriteElementString("FriendlyName", strings[0]);
+                                newWriter.WriteElementString("HostIP", strings[1]);
+                                newWriter.WriteElementString("Port", strings[2]);
+                                newWriter.WriteEndElement();
                             }
 
-                            newsb.WriteEndElement();
-                            newsb.WriteEndDocument();
+                            newWriter.WriteEndElement();
+                            newWriter.WriteEndDocument();
                         }
                     }
                 }
