@@ -163,7 +163,7 @@ namespace melleLor
 
             throw new PIVException(message)
             {
-                ExceptionNumber = 400
+                ExceptionNumber = (int)PIVErrorNumber.ReaderNotInListError
             };
         }
 

@@ -242,7 +242,7 @@ namespace melleLor
             {
                 throw new PIVException("Failed getting X509 Cert:" + error)
                 {
-                    ExceptionNumber = 114
+                    ExceptionNumber = (int)PIVErrorNumber.ExtractX509CertError
                 };
             }
         }
@@ -270,7 +270,7 @@ namespace melleLor
                 {
                     // Any overrun from the length byte, including a length larger than guid.Fascn,
                     // surfaces as exception 500 through the catch below.
-                    if (outdata.Length < 2) { throw new PIVException("CHUID is too short.") { ExceptionNumber = 502 }; }
+                    if (outdata.Length < 2) { throw new PIVException("CHUID is too short.") { ExceptionNumber = (int)PIVErrorNumber.ChuidTooShort }; }
 
                     Array.Copy(outdata, 2, guid.Fascn, 0, Convert.ToInt16(outdata[1]));
                     ChuidFascn = guid.Fascn;
@@ -279,7 +279,7 @@ namespace melleLor
                 {
                     throw new PIVException("Failed to extract FASCN from the CHUID:" + ex.Message)
                     {
-                        ExceptionNumber = 500
+                        ExceptionNumber = (int)PIVErrorNumber.ExtractChuidFascnError
                     };
                 }
             }
@@ -287,7 +287,7 @@ namespace melleLor
             {
                 throw new PIVException("Failed to extract the CHUID: " + error)
                 {
-                    ExceptionNumber = 117
+                    ExceptionNumber = (int)PIVErrorNumber.ExtractChuidError
                 };
             }
         }
@@ -315,7 +315,7 @@ namespace melleLor
                 // The raw record is stored before the length check, so Fingerprint stays set even
                 // when exception 501 is thrown.
                 Fingerprint = outdata;
-                if (outdata.Length < 88) { throw new PIVException("Fingerprint is too short.") { ExceptionNumber = 501 }; }
+                if (outdata.Length < 88) { throw new PIVException("Fingerprint is too short.") { ExceptionNumber = (int)PIVErrorNumber.FingerprintTooShort }; }
 
                 Array.Copy(outdata, 63, f.Fascn, 0, 25);
                 FingerprintFascn = f.Fascn;
@@ -327,7 +327,7 @@ namespace melleLor
                 FingerprintFascn = null;
                 throw new PIVException("Failed getting Fingerprint:" + error)
                 {
-                    ExceptionNumber = 115
+                    ExceptionNumber = (int)PIVErrorNumber.ExtractFingerPrintError
                 };
             }
         }

@@ -121,14 +121,14 @@ namespace melleLor
             selectedReaderName = readerName;  // save it for use by other methods
             if (!ValidateCard(readerName, pin))
             {
-                throw new PIVException("Invalid card.  Non PIV card was inserted. ") { ExceptionNumber = 113 };
+                throw new PIVException("Invalid card.  Non PIV card was inserted. ") { ExceptionNumber = (int)PIVErrorNumber.InvalidPIVcardPIN };
             }
 
             // we have a card, even if pin is wrong
             // get x509 
             if (!Getx509PivAuth(readerName))
             {
-                throw new PIVException("Error reading x.509 certificate on card.") { ExceptionNumber = 114 };
+                throw new PIVException("Error reading x.509 certificate on card.") { ExceptionNumber = (int)PIVErrorNumber.ExtractX509CertError };
             }
 
 
@@ -163,7 +163,7 @@ namespace melleLor
                             Console.WriteLine("about to enter getfingerprint");
                             if (!GetFingerprint(readerName))
                             {
-                                throw new PIVException("Error reading FP data on card.  Please try it again.") { ExceptionNumber = 115 };
+                                throw new PIVException("Error reading FP data on card.  Please try it again.") { ExceptionNumber = (int)PIVErrorNumber.ExtractFingerPrintError };
                             }
 
                             //lop off first 4 bytes of FP
@@ -224,7 +224,7 @@ namespace melleLor
                                     Console.WriteLine(ErrorMessageToDisplay);
 
 
-                                    throw new PIVException("ECC card: FASC-N mismatch on card.") { ExceptionNumber = 116 };
+                                    throw new PIVException("ECC card: FASC-N mismatch on card.") { ExceptionNumber = (int)PIVErrorNumber.CompareFascnError };
                                 }
                             }
                             else
@@ -234,7 +234,7 @@ namespace melleLor
                                 Logger.Info(ErrorMessageToDisplay);
                                 Console.WriteLine(ErrorMessageToDisplay);
 
-                                throw new PIVException("ECC card: FP missing or truncated on card. ") { ExceptionNumber = 501 };
+                                throw new PIVException("ECC card: FP missing or truncated on card. ") { ExceptionNumber = (int)PIVErrorNumber.FingerprintTooShort };
                             }
                         }
                     }
@@ -321,14 +321,14 @@ namespace melleLor
                 {
                     if (!VerifyPin(pin, readerName))
                     {
-                        throw new PIVException("Invalid PIN ") { ExceptionNumber = 113 };
+                        throw new PIVException("Invalid PIN ") { ExceptionNumber = (int)PIVErrorNumber.InvalidPIVcardPIN };
                     }
                 }
             }
 
             if (!GetChuid(readerName))
             {
-                throw new PIVException("Error reading CHUID on card.") { ExceptionNumber = 117 };
+                throw new PIVException("Error reading CHUID on card.") { ExceptionNumber = (int)PIVErrorNumber.ExtractChuidError };
             }
 
             try
@@ -381,7 +381,7 @@ namespace melleLor
             // get x509 
             if (!Getx509CardAuth(readerName))
             {
-                throw new PIVException("Error reading x.509 Certauth certificate on card.") { ExceptionNumber = 114 };
+                throw new PIVException("Error reading x.509 Certauth certificate on card.") { ExceptionNumber = (int)PIVErrorNumber.ExtractX509CertError };
             }
 
             try
@@ -541,7 +541,7 @@ namespace melleLor
                                 else
                                     if (resp.StatusWord == 0x6983)  // invalid pin with no counter value left.  
                                 {
-                                    throw new PIVException("Blocked PIN - Card needs to be reset.") { ExceptionNumber = 149 };
+                                    throw new PIVException("Blocked PIN - Card needs to be reset.") { ExceptionNumber = (int)PIVErrorNumber.BlockedPIN };
                                 }
                                 else
                                 {
@@ -563,7 +563,7 @@ namespace melleLor
                 {
                     throw;
                 }
-                throw new PIVException("Pin verification exception." + ex.Message) { ExceptionNumber = 999 };  // 999 arbitrarily set for undesignated errors
+                throw new PIVException("Pin verification exception." + ex.Message) { ExceptionNumber = (int)PIVErrorNumber.CatchAll };  // 999 arbitrarily set for undesignated errors
             }
 
 
@@ -660,7 +660,7 @@ namespace melleLor
             catch (Exception ex)
             {
 
-                throw new PIVException("Chuid routine exception." + ex.Message) { ExceptionNumber = 999 };  // 999 arbitrarily set for undesignated errors
+                throw new PIVException("Chuid routine exception." + ex.Message) { ExceptionNumber = (int)PIVErrorNumber.CatchAll };  // 999 arbitrarily set for undesignated errors
             }
         }
 
@@ -674,7 +674,7 @@ namespace melleLor
 
                 if (chuid.Length < 6)
                 {
-                    throw new PIVException("CHUID is too short.") { ExceptionNumber = 502 };
+                    throw new PIVException("CHUID is too short.") { ExceptionNumber = (int)PIVErrorNumber.ChuidTooShort };
                 }
 
                 System.Array.Copy(chuid, 6, chuidObj.Fascn, 0, Convert.ToInt16(chuid[5]));  // careful here, chuid length can be less than 26 here, giving exception - index out of bounds crash
@@ -706,7 +706,7 @@ namespace melleLor
 
             catch (Exception ex)
             {
-                throw new PIVException("Failed to extract FASCN from the CHUID:" + ex.Message) { ExceptionNumber = 500 };
+                throw new PIVException("Failed to extract FASCN from the CHUID:" + ex.Message) { ExceptionNumber = (int)PIVErrorNumber.ExtractChuidFascnError };
             }
             return true;
         }
@@ -846,7 +846,7 @@ namespace melleLor
             catch (Exception ex)
             {
 
-                throw new PIVException("FP routine exception." + ex.Message) { ExceptionNumber = 999 };  // 999 arbitrarily set for undesignated errors
+                throw new PIVException("FP routine exception." + ex.Message) { ExceptionNumber = (int)PIVErrorNumber.CatchAll };  // 999 arbitrarily set for undesignated errors
             }
 
         }
@@ -965,7 +965,7 @@ namespace melleLor
 
             catch (Exception ex)
             {
-                throw new PIVException("GetDiscovery routine exception." + ex.Message) { ExceptionNumber = 999 };  // 999 arbitrarily set for undesignated errors
+                throw new PIVException("GetDiscovery routine exception." + ex.Message) { ExceptionNumber = (int)PIVErrorNumber.CatchAll };  // 999 arbitrarily set for undesignated errors
             }
             return true;
         }
@@ -1060,7 +1060,7 @@ namespace melleLor
             catch (Exception ex)
             {
 
-                throw new PIVException("GetX509 routine exception." + ex.Message) { ExceptionNumber = 999 };  // 999 arbitrarily set for undesignated errors
+                throw new PIVException("GetX509 routine exception." + ex.Message) { ExceptionNumber = (int)PIVErrorNumber.CatchAll };  // 999 arbitrarily set for undesignated errors
             }
         }
 
@@ -1183,7 +1183,7 @@ namespace melleLor
             catch (Exception ex)
             {
 
-                throw new PIVException("GetX509 certauth routine exception." + ex.Message) { ExceptionNumber = 999 };  // 999 arbitrarily set for undesignated errors
+                throw new PIVException("GetX509 certauth routine exception." + ex.Message) { ExceptionNumber = (int)PIVErrorNumber.CatchAll };  // 999 arbitrarily set for undesignated errors
             }
         }
 
@@ -1253,7 +1253,7 @@ namespace melleLor
             catch (Exception ex)
             {
 
-                throw new PIVException("SetStatus routine exception." + ex.Message) { ExceptionNumber = 999 };  // 999 arbitrarily set for undesignated errors
+                throw new PIVException("SetStatus routine exception." + ex.Message) { ExceptionNumber = (int)PIVErrorNumber.CatchAll };  // 999 arbitrarily set for undesignated errors
             }
             return true;
         }

@@ -135,7 +135,7 @@ namespace melleLor
                     {
                         if (!VerifyPin(pin, readerName))
                         {
-                            throw new PIVException("Invalid PIN ") { ExceptionNumber = 113 };
+                            throw new PIVException("Invalid PIN ") { ExceptionNumber = (int)PIVErrorNumber.InvalidPIVcardPIN };
                         }
                     }
   
@@ -146,7 +146,7 @@ namespace melleLor
                    if (!Getx509Ids(htX509, readerName, pin)) 
                    {
                        Logger.Error("EZPIV375: Getx509Ids failed.");
-                       throw new PIVException("EZPIV375: Getx509Ids failed.") { ExceptionNumber = 118 };
+                       throw new PIVException("EZPIV375: Getx509Ids failed.") { ExceptionNumber = (int)PIVErrorNumber.Extractx509ByIdFailure };
                    }
                    else
                    {
@@ -172,12 +172,12 @@ namespace melleLor
                 
                 if (!ValidateCard(readerName, pin))
                 {
-                    throw new PIVException("Invalid card.  Non PIV card was inserted. ") { ExceptionNumber = 113 };
+                    throw new PIVException("Invalid card.  Non PIV card was inserted. ") { ExceptionNumber = (int)PIVErrorNumber.InvalidPIVcardPIN };
                 }
 
                 if (!Getx509PivAuth(readerName, pin))
                 {
-                    throw new PIVException("Pkcs15 routine Error reading x.509 certificate on card.") { ExceptionNumber = 114 };
+                    throw new PIVException("Pkcs15 routine Error reading x.509 certificate on card.") { ExceptionNumber = (int)PIVErrorNumber.ExtractX509CertError };
                 }
             }
         }
@@ -457,7 +457,7 @@ namespace melleLor
                             Console.WriteLine("about to enter getfingerprint");
                             if (!GetFingerprint(readerName, pin))
                             {
-                                throw new PIVException("Error reading FP data on card.  Please try it again.") { ExceptionNumber = 115 };
+                                throw new PIVException("Error reading FP data on card.  Please try it again.") { ExceptionNumber = (int)PIVErrorNumber.ExtractFingerPrintError };
                             }
                             
                             //begin check for mismatch in chuid, fp
@@ -504,7 +504,7 @@ namespace melleLor
                                             Logger.Info(ErrorMessageToDisplay);
                                         }
                                         Console.WriteLine(ErrorMessageToDisplay);
-                                        throw new PIVException("FASC-N mismatch on card.") { ExceptionNumber = 116 };
+                                        throw new PIVException("FASC-N mismatch on card.") { ExceptionNumber = (int)PIVErrorNumber.CompareFascnError };
                                     }
 
                                
@@ -514,7 +514,7 @@ namespace melleLor
                                 ErrorMessageToDisplay = "FP missing or truncated on card: ";
                                 Logger.Info(ErrorMessageToDisplay);
                                 Console.WriteLine(ErrorMessageToDisplay);
-                                throw new PIVException("FP missing or truncated on card. ") { ExceptionNumber = 501 };
+                                throw new PIVException("FP missing or truncated on card. ") { ExceptionNumber = (int)PIVErrorNumber.FingerprintTooShort };
                             }
                         }
                         else
@@ -528,7 +528,7 @@ namespace melleLor
                 }
                 else
                 {
-                    throw new PIVException("Error reading x509 cert on card.") { ExceptionNumber = 114 };
+                    throw new PIVException("Error reading x509 cert on card.") { ExceptionNumber = (int)PIVErrorNumber.ExtractX509CertError };
                 }
                 return true;
             }
@@ -538,7 +538,7 @@ namespace melleLor
                 
                 Logger.Info(ErrorMessageToDisplay);
                 Console.WriteLine("Error getting pkcs15 x509 certificate data {0}", error);
-                throw new PIVException("Failed getting X509 Cert:" + error) { ExceptionNumber = 114 };
+                throw new PIVException("Failed getting X509 Cert:" + error) { ExceptionNumber = (int)PIVErrorNumber.ExtractX509CertError };
             }
         }
 
@@ -604,14 +604,14 @@ namespace melleLor
             {
                 if (!VerifyPin(pin, readerName))
                 {
-                    throw new PIVException("Invalid PIN ") { ExceptionNumber = 113 };
+                    throw new PIVException("Invalid PIN ") { ExceptionNumber = (int)PIVErrorNumber.InvalidPIVcardPIN };
                 }
             }
 
             //Verify the CHUID on the card
             if (!GetChuid(readerName))
             {
-                throw new PIVException("Error reading CHUID on card.") { ExceptionNumber = 117 };
+                throw new PIVException("Error reading CHUID on card.") { ExceptionNumber = (int)PIVErrorNumber.ExtractChuidError };
             }
 
             try
@@ -678,7 +678,7 @@ namespace melleLor
             }
             else
             {
-                throw new PIVException("Failed getting X509 Cert:" + error) { ExceptionNumber = 114 };
+                throw new PIVException("Failed getting X509 Cert:" + error) { ExceptionNumber = (int)PIVErrorNumber.ExtractX509CertError };
             }
            
         }
@@ -759,7 +759,7 @@ namespace melleLor
                 // Make sure that we have at least a T and an L.
                 if (chuidBufTlv.Length < 2)
                 {
-                    throw new PIVException("CHUID is too short.") { ExceptionNumber = 502 };
+                    throw new PIVException("CHUID is too short.") { ExceptionNumber = (int)PIVErrorNumber.ChuidTooShort };
                 }
 
                 List<BerTlv> berList = BerTlv.parseTlv(chuidBufTlv);
@@ -795,7 +795,7 @@ namespace melleLor
             #endregion
             catch (Exception ex)
             {
-                throw new PIVException("Chuid routine exception."+ ex.Message) { ExceptionNumber = 999 };
+                throw new PIVException("Chuid routine exception."+ ex.Message) { ExceptionNumber = (int)PIVErrorNumber.CatchAll };
             }
         }
 
@@ -813,7 +813,7 @@ namespace melleLor
                 Fingerprint = GetPkcs15Data("2.16.840.1.101.3.7.2.96.16", selec, ref error, pin);
 
                 if (Fingerprint.Length < 92) {
-                    throw new PIVException("FP is too short.") { ExceptionNumber = 501 };
+                    throw new PIVException("FP is too short.") { ExceptionNumber = (int)PIVErrorNumber.FingerprintTooShort };
                 }
 
                 //pkcs15 only, move the Fascn into the property of the Fingerprint object
@@ -859,7 +859,7 @@ namespace melleLor
 
                 if (Fingerprint.Length < 92)
                 {
-                    throw new PIVException("Fingerprint is too short.") { ExceptionNumber = 501 };
+                    throw new PIVException("Fingerprint is too short.") { ExceptionNumber = (int)PIVErrorNumber.FingerprintTooShort };
                 }
 
                 //pkcs15 only, move the Fascn into the property of the Fingerprint object

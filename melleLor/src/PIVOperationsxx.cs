@@ -215,7 +215,7 @@ namespace melleLor
             }
             else
             {
-                throw new PIVException("Failed getting X509 Cert:" + error) { ExceptionNumber = 114 };
+                throw new PIVException("Failed getting X509 Cert:" + error) { ExceptionNumber = (int)PIVErrorNumber.ExtractX509CertError };
             }
         }
 
@@ -242,7 +242,7 @@ namespace melleLor
                 {
                     if (ret.Length < 2)
                     {
-                        throw new PIVException("CHUID is too short.") { ExceptionNumber = 502 };
+                        throw new PIVException("CHUID is too short.") { ExceptionNumber = (int)PIVErrorNumber.ChuidTooShort };
                     }
                     // ret[1] is the single-byte length of the first TLV, and its value starts at
                     // offset 2; a length beyond the data or the Fascn buffer throws and is
@@ -255,12 +255,12 @@ namespace melleLor
                 }
                 catch (Exception ex)
                 {
-                    throw new PIVException("Failed to extract FASCN from the CHUID:" + ex.Message) { ExceptionNumber = 500 };
+                    throw new PIVException("Failed to extract FASCN from the CHUID:" + ex.Message) { ExceptionNumber = (int)PIVErrorNumber.ExtractChuidFascnError };
                 }
             }
             else
             {
-                throw new PIVException("Failed to extract the CHUID: " + error) { ExceptionNumber = 117 };
+                throw new PIVException("Failed to extract the CHUID: " + error) { ExceptionNumber = (int)PIVErrorNumber.ExtractChuidError };
             }
         }
 
@@ -289,7 +289,7 @@ namespace melleLor
                 // 88 = 63 + 25, the minimum length for the 25-byte FASCN copied from offset 63.
                 if (ret.Length < 88)
                 {
-                    throw new PIVException("Fingerprint is too short.") { ExceptionNumber = 501 };
+                    throw new PIVException("Fingerprint is too short.") { ExceptionNumber = (int)PIVErrorNumber.FingerprintTooShort };
                 }
                 Array.Copy(ret, 63, fingerprint.Fascn, 0, 25);
                 FingerprintFascn = fingerprint.Fascn;
@@ -297,7 +297,7 @@ namespace melleLor
             else
             {
                 FingerprintFascn = null;
-                throw new PIVException("Failed getting Fingerprint:" + error) { ExceptionNumber = 115 };
+                throw new PIVException("Failed getting Fingerprint:" + error) { ExceptionNumber = (int)PIVErrorNumber.ExtractFingerPrintError };
             }
         }
         #endregion

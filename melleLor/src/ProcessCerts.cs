@@ -597,7 +597,7 @@ namespace melleLor
 					logger.Error("EZPIV163: Certificate chain error. Invalid signature. ");
 					throw new PIVException("Certificate chain error.  Invalid signature. ")
 					{
-						ExceptionNumber = 504
+						ExceptionNumber = (int)PIVErrorNumber.SignatureInvalid
 					};
 				}
 
@@ -605,7 +605,7 @@ namespace melleLor
 					logger.Error("EZPIV125: Certificate is revoked.  ");
 					throw new PIVException("Invalid certificate.  Certificate is revoked. ")
 					{
-						ExceptionNumber = 503
+						ExceptionNumber = (int)PIVErrorNumber.Revoked
 					};
 				}
 				outMsg = "EZPIV207: Certificate chain build error. ";

@@ -129,7 +129,7 @@ namespace melleLor
             try
             {
                 int NumberChars = hex.Length;
-                byte[] bytes = new byte[] { 255, 255 }; ;
+                byte[] bytes = new byte[] { 255, 255 };
                 if (odd(NumberChars) == true) 
                 {
                     if (NumberChars > 0) 
