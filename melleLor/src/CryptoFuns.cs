@@ -76,9 +76,9 @@ namespace melleLor
             Array.Copy(key, DES.Key, 8);
             Array.Copy(key, DES.IV, 8);
 
-            ICryptoTransform DESEncrypt = DES.CreateDecryptor(key, key);
+            ICryptoTransform DESDecrypt = DES.CreateDecryptor(key, key);
 
-            return DESEncrypt.TransformFinalBlock(cryptedData, 0, cryptedData.Length);
+            return DESDecrypt.TransformFinalBlock(cryptedData, 0, cryptedData.Length);
         }
 
         public static byte[] AesEncrypt(byte[] data, byte[] key, byte[] IV, CipherMode mode)
@@ -605,11 +605,11 @@ namespace melleLor
                     s.Receive(timeData);
                     s.Close();
 
-                    ulong millisecond1 = (ulong)BitConverter.ToUInt32(timeData, 40);
-                    ulong millisecond2 = (ulong)BitConverter.ToUInt32(timeData, 44);
-                    millisecond1 = SwapEndianness(millisecond1);
-                    millisecond2 = SwapEndianness(millisecond2);
-                    ulong milliseconds = (millisecond1 * 1000) + ((millisecond2 * 1000) / 0x100000000L);
+                    ulong intPart = (ulong)BitConverter.ToUInt32(timeData, 40);
+                    ulong fractPart = (ulong)BitConverter.ToUInt32(timeData, 44);
+                    intPart = SwapEndianness(intPart);
+                    fractPart = SwapEndianness(fractPart);
+                    ulong milliseconds = (intPart * 1000) + ((fractPart * 1000) / 0x100000000L);
 
                     DateTime sys_time_zero = new DateTime(1900, 1, 1);
                     DateTime networkDateTime = sys_time_zero.AddMilliseconds((long)milliseconds);

@@ -51,9 +51,9 @@ namespace melleLor
             Array.Copy(key, des.Key, 8);
             Array.Copy(key, des.IV, 8);
             //Create DES Decryptor from this instance
-            ICryptoTransform desencrypt = des.CreateDecryptor(key, key);
+            ICryptoTransform desdecrypt = des.CreateDecryptor(key, key);
             // Decrypt the data.
-            byte[] decrypted = desencrypt.TransformFinalBlock(cryptedData, 0, cryptedData.Length);
+            byte[] decrypted = desdecrypt.TransformFinalBlock(cryptedData, 0, cryptedData.Length);
             //Return decrypted data
             return decrypted;
         }
@@ -99,9 +99,9 @@ namespace melleLor
                     aesProvider.IV = IV;
                 aesProvider.Mode = mode;
                 //Create AES Decryptor from this instance
-                ICryptoTransform desencrypt = aesProvider.CreateDecryptor(aesProvider.Key, aesProvider.IV);
+                ICryptoTransform aesdecrypt = aesProvider.CreateDecryptor(aesProvider.Key, aesProvider.IV);
                 // Decrypt the data.
-                decryptedData = desencrypt.TransformFinalBlock(data, 0, data.Length);
+                decryptedData = aesdecrypt.TransformFinalBlock(data, 0, data.Length);
             }
             return decryptedData;
         }
