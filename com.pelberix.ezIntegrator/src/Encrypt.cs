@@ -7,9 +7,9 @@ namespace com.pelberix.ezIntegrator
     {
         private static int ENCRYPT_LENGTH = 8;
 
-        public virtual byte[] SocketEncrypt(EncryptKey publicKey, VIPMessage.Heading source)
+        public virtual byte[] SocketEncrypt(EncryptKey encryptKey, VIPMessage.Heading source)
         {
-            if ((source == null) || (publicKey == null))
+            if ((source == null) || (encryptKey == null))
             {
                 throw new System.ArgumentException("SocketEncrypt has null args for input and/or encryptKey");
             }
@@ -38,11 +38,11 @@ namespace com.pelberix.ezIntegrator
             int pos = 2 * ENCRYPT_LENGTH;
             while (pos < destLength - ENCRYPT_LENGTH)
             {
-                EncryptData(sourceBytes, dest, pos, publicKey);
+                EncryptData(sourceBytes, dest, pos, encryptKey);
                 pos = pos + ENCRYPT_LENGTH;
             }
 
-            byte[] socketAddress = publicKey.SockAddr;
+            byte[] socketAddress = encryptKey.SockAddr;
             EncryptKey finishKey = new EncryptKey();
             finishKey.encryptKey();
 
